@@ -1,0 +1,11 @@
+using System;
+
+namespace Complete
+{
+	[Serializable]
+	public class PerfectOverride
+	{
+		public int referenceOrthographicSize;
+		public float referencePixelsPerUnit;
+	}
+}

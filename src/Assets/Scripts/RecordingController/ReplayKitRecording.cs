@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+public class ReplayKitRecording : RecordingBase
+{
+}
