@@ -26,6 +26,7 @@ public class GameController : MonoBehaviour {
     
 	void Awake () {
         Instance = this;
+        DontDestroyOnLoad(gameObject);
 		Debug.Log("Game Version: " + GameVersion);
 
         CloudServices.KeyValueStoreDidSynchroniseEvent += OnKeyValueStoreDidSynchronise;

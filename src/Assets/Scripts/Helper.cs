@@ -155,7 +155,7 @@ public class Helper : MonoBehaviour
         });
     }
 
-    public static string GetTranslationWithParams(string term, string[] arr)
+    public static string GetTranslationWithParams(string term, params string[] arr)
     {
         var translation = LocalizationManager.GetTranslation(term);
         for (int i=0;i<arr.Length;i++)

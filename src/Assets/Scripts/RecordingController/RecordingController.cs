@@ -17,7 +17,7 @@ public class RecordingController : MonoBehaviour {
 
     public static void UpdateRecordingMedium()
     {
-        if (Application.platform == RuntimePlatform.IPhonePlayer && SettingsWindow.GetRecording() == Recording.ReplayKit)
+        if (Application.platform == RuntimePlatform.IPhonePlayer && SettingsWindow.GetRecording() == SettingsWindow.Recording.Native)
             RB = rkr;
         else
             RB = er;

@@ -30,6 +30,7 @@ public class AllTimeCanvas : MonoBehaviour
 	{
 		if (Instance == null) {
 			Instance = this;
+			DontDestroyOnLoad(gameObject);
 		}else {
 			Destroy(gameObject);
 			return;

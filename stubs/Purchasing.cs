@@ -1,0 +1,381 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists the configured products and answers every
+// purchase unpaid (declined); only a test's own call to FakeStore.ApprovePurchase approves one; restore finds nothing.
+using System;
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable
+    }
+
+    public enum PurchaseProcessingResult
+    {
+        Complete
+    }
+
+    public enum PurchaseFailureReason
+    {
+        PaymentDeclined
+    }
+
+    public enum InitializationFailureReason
+    {
+        PurchasingUnavailable
+    }
+
+    public interface IPurchasingModule
+    {
+    }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        private static StandardPurchasingModule instance;
+
+        private StandardPurchasingModule()
+        {
+        }
+
+        public static StandardPurchasingModule Instance()
+        {
+            if (instance == null)
+            {
+                instance = new StandardPurchasingModule();
+            }
+            return instance;
+        }
+    }
+
+    public class ProductDefinition
+    {
+        internal ProductDefinition(string id, ProductType type)
+        {
+            this.id = id;
+            this.type = type;
+        }
+
+        public string id { get; private set; }
+
+        public ProductType type { get; private set; }
+    }
+
+    public class ProductMetadata
+    {
+        internal ProductMetadata(string priceString, string currencyCode, decimal price)
+        {
+            localizedPriceString = priceString;
+            isoCurrencyCode = currencyCode;
+            localizedPrice = price;
+        }
+
+        public string localizedPriceString { get; internal set; }
+
+        public string isoCurrencyCode { get; internal set; }
+
+        public decimal localizedPrice { get; internal set; }
+    }
+
+    public class Product
+    {
+        internal Product(ProductDefinition definition, ProductMetadata metadata)
+        {
+            this.definition = definition;
+            this.metadata = metadata;
+        }
+
+        public ProductDefinition definition { get; private set; }
+
+        public ProductMetadata metadata { get; private set; }
+    }
+
+    public class ProductCollection
+    {
+        private readonly Product[] products;
+
+        internal ProductCollection(Product[] products)
+        {
+            this.products = products;
+        }
+
+        public Product[] all
+        {
+            get { return products; }
+        }
+
+        internal Product WithID(string id)
+        {
+            foreach (Product p in products)
+            {
+                if (string.Equals(p.definition.id, id, StringComparison.Ordinal))
+                {
+                    return p;
+                }
+            }
+            return null;
+        }
+    }
+
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product purchasedProduct)
+        {
+            this.purchasedProduct = purchasedProduct;
+        }
+
+        public Product purchasedProduct { get; private set; }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+
+        private ConfigurationBuilder()
+        {
+        }
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
+        {
+            return new ConfigurationBuilder();
+        }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.RemoveAll(p => string.Equals(p.id, id, StringComparison.Ordinal));
+            products.Add(new ProductDefinition(id, type));
+            return this;
+        }
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitializeFailed(InitializationFailureReason error);
+
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+
+        void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+
+        void InitiatePurchase(string productId);
+    }
+
+    public interface IStoreExtension
+    {
+    }
+
+    public interface IAppleExtensions : IStoreExtension
+    {
+        void RestoreTransactions(Action<bool> callback);
+    }
+
+    public interface IExtensionProvider
+    {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public static class UnityPurchasing
+    {
+        // The store answers on the next frame, as the real one answers asynchronously: by then every Awake of the
+        // scene has run (IAPManager is built in ShopWindow.Awake and its OnInitialized reads DiscountOffer.Instance).
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            if (listener == null)
+            {
+                throw new ArgumentNullException("listener");
+            }
+            if (builder == null)
+            {
+                throw new ArgumentNullException("builder");
+            }
+            FakeStore.Initialize(listener, builder);
+        }
+    }
+
+    // The store itself. Nothing in here approves a purchase: every purchase the game asks for is answered declined,
+    // unless a test calls ApprovePurchase.
+    public static class FakeStore
+    {
+        private static Dictionary<string, ProductMetadata> prices = new Dictionary<string, ProductMetadata>();
+        private static List<PendingAnswer> answers = new List<PendingAnswer>();
+        private static StoreController current;
+        private static bool hooked;
+
+        private class PendingAnswer
+        {
+            public int askedAt;
+            public Action deliver;
+            public string purchaseId;
+            public StoreController controller;
+        }
+
+        private class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
+        {
+            public readonly IStoreListener listener;
+            private readonly ProductCollection collection;
+
+            public StoreController(IStoreListener listener, ProductCollection collection)
+            {
+                this.listener = listener;
+                this.collection = collection;
+            }
+
+            public ProductCollection products
+            {
+                get { return collection; }
+            }
+
+            public void InitiatePurchase(string productId)
+            {
+                Product product = collection.WithID(productId);
+                if (product == null)
+                {
+                    Engine.Print("[Store] purchase of unknown product " + productId + " asked: unavailable");
+                    return;
+                }
+                Engine.Print("[Store] purchase of " + productId + " asked: no payment made, it will be declined");
+                Queue(new PendingAnswer
+                {
+                    purchaseId = productId,
+                    controller = this,
+                    deliver = () =>
+                    {
+                        Engine.Print("[Store] purchase of " + productId + " failed: " + PurchaseFailureReason.PaymentDeclined);
+                        listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    }
+                });
+            }
+
+            public T GetExtension<T>() where T : IStoreExtension
+            {
+                if (this is T)
+                {
+                    return (T)(object)this;
+                }
+                return default(T);
+            }
+
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                Engine.Print("[Store] restore transactions asked: nothing to restore");
+                Queue(new PendingAnswer
+                {
+                    controller = this,
+                    deliver = () =>
+                    {
+                        if (callback != null)
+                        {
+                            callback(false);
+                        }
+                    }
+                });
+            }
+        }
+
+        internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            List<Product> list = new List<Product>();
+            foreach (ProductDefinition definition in builder.products)
+            {
+                list.Add(new Product(definition, MetadataFor(definition.id)));
+            }
+            StoreController controller = new StoreController(listener, new ProductCollection(list.ToArray()));
+            current = controller;
+            Engine.Print("[Store] initializing with " + list.Count + " products");
+            Queue(new PendingAnswer
+            {
+                controller = controller,
+                deliver = () =>
+                {
+                    Engine.Print("[Store] initialized");
+                    listener.OnInitialized(controller, controller);
+                }
+            });
+        }
+
+        /// <summary>
+        /// For tests only: the store reports a paid purchase of <paramref name="productId"/> to the game's listener
+        /// (ProcessPurchase), at once. A purchase of that product the game asked for and that is not answered yet is
+        /// answered paid instead of declined. Without such a one, the paid purchase is delivered all the same, as the
+        /// real store delivers one paid outside the game. The store must be initialized and list the product.
+        /// </summary>
+        public static PurchaseProcessingResult ApprovePurchase(string productId)
+        {
+            if (current == null)
+            {
+                throw new InvalidOperationException("The store is not initialized (no IStoreListener yet).");
+            }
+            Product product = current.products.WithID(productId);
+            if (product == null)
+            {
+                throw new ArgumentException("The store lists no product " + productId, "productId");
+            }
+            answers.RemoveAll(a => string.Equals(a.purchaseId, productId, StringComparison.Ordinal));
+            Engine.Print("[Store] purchase of " + productId + " paid (approved by a test)");
+            PurchaseProcessingResult result = current.listener.ProcessPurchase(new PurchaseEventArgs(product));
+            Engine.Print("[Store] purchase of " + productId + " processed: " + result);
+            return result;
+        }
+
+        /// <summary>
+        /// For tests only: the price the store reports for <paramref name="productId"/> (metadata.localizedPriceString,
+        /// isoCurrencyCode, localizedPrice), for products listed now and from now on. Otherwise prices are empty and zero.
+        /// </summary>
+        public static void SetPrice(string productId, string priceString, string currencyCode, decimal price)
+        {
+            prices[productId] = new ProductMetadata(priceString, currencyCode, price);
+            if (current != null)
+            {
+                Product product = current.products.WithID(productId);
+                if (product != null)
+                {
+                    product.metadata.localizedPriceString = priceString;
+                    product.metadata.isoCurrencyCode = currencyCode;
+                    product.metadata.localizedPrice = price;
+                }
+            }
+        }
+
+        private static ProductMetadata MetadataFor(string id)
+        {
+            ProductMetadata price;
+            if (prices.TryGetValue(id, out price))
+            {
+                return new ProductMetadata(price.localizedPriceString, price.isoCurrencyCode, price.localizedPrice);
+            }
+            return new ProductMetadata(string.Empty, string.Empty, 0m);
+        }
+
+        private static void Queue(PendingAnswer answer)
+        {
+            if (!hooked)
+            {
+                hooked = true;
+                Engine.FrameUpdate += Tick;
+            }
+            answer.askedAt = Time.frameCount;
+            answers.Add(answer);
+        }
+
+        // Answers what was asked in an earlier frame.
+        private static void Tick()
+        {
+            int now = Time.frameCount;
+            List<PendingAnswer> due = answers.FindAll(a => a.askedAt < now);
+            foreach (PendingAnswer answer in due)
+            {
+                if (answers.Remove(answer))
+                {
+                    answer.deliver();
+                }
+            }
+        }
+    }
+}
