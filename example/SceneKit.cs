@@ -52,6 +52,9 @@ namespace AlmostThere.Example
             return c;
         }
 
+        /// <summary>References the game sets itself or checks for null: left empty, as in the scene files.</summary>
+        static readonly HashSet<string> Optional = new HashSet<string> { "target", "bottomLimitZone", "angleRestriction", "laser" };
+
         static bool IsPrefabField(FieldInfo f)
         {
             var n = f.Name.ToLowerInvariant();
@@ -86,7 +89,7 @@ namespace AlmostThere.Example
             foreach (var f in fields)
             {
                 if (!(f.IsPublic && !f.IsNotSerialized) && !f.IsDefined(typeof(SerializeField), false)) continue;
-                if (f.IsDefined(typeof(HideInInspector), false)) continue;
+                if (f.IsDefined(typeof(HideInInspector), false) || Optional.Contains(f.Name)) continue;
                 var ft = f.FieldType;
                 var v = f.GetValue(c);
                 if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
