@@ -82,6 +82,10 @@ namespace AlmostThere.Example
             menu.levelWindow = lw;
             menu.allTimeCanvas = AllTimeCanvasPrefab();
             Fill(menu);
+            menu.homeUI.gameObject.AddComponent<ResizeForIphoneX>();
+            var console = menu.consoleWindow;
+            console.txtCommand.transform.SetParent(console.txtInputCommand.transform, false);
+            console.txtInputCommand.textComponent = console.txtCommand;
 
             var freeStars = Build<FreeStars>("freeStars", menuObj.transform);
             Localized(freeStars.txtNext, "Next Star Time", freeStars, "OnModifyLocalization");
@@ -114,7 +118,8 @@ namespace AlmostThere.Example
             Build<ConfirmWindow>("confirmWindow", atc.transform);
             Build<BlockingMSGWindow>("blockingMSGWindow", atc.transform);
             Build<ShopWindow>("shopWindow", atc.transform);
-            Build<SettingsWindow>("settingsWindow", atc.transform);
+            var settings = Build<SettingsWindow>("settingsWindow", atc.transform);
+            settings.btnRestorePurchase.transform.SetParent(settings.restorePurchaseHolder.transform, false);
             var credits = Build<CreditsWindow>("creditsWindow", atc.transform);
             var drag = Set(credits.scrollRect.gameObject.AddComponent<ScrollDrag>(), Fill);
             Wire(drag.eventBeginDrag, credits, "onScrollDragBegin");
@@ -199,7 +204,10 @@ namespace AlmostThere.Example
             lc.playerSeenLayerMask = LayerMask.GetMask("Environment", "Player");
             FillUnder(lc, lc.canvas.transform);
             lc.modal.SetActive(false);
+            lc.uiTapToRestart.isVisible = true; // shown whenever the game turns it on
+            Make<TextMeshProUGUI>("txtTapToRestart", lc.uiTapToRestart.transform).text = "Tap to restart";
             lc.pauseWindow.txtUnpauseTimer.gameObject.AddComponent<CanvasGroup>();
+            lc.pauseWindow.txtUnpauseTimer.transform.SetParent(lc.canvas.transform, false); // the countdown shows after the window hid
             lc.pauseWindow.cgUnpauseTimer = lc.pauseWindow.txtUnpauseTimer.GetComponent<CanvasGroup>();
             foreach (var pool in new[] { lc.poolPuffParticle, lc.poolSparkParticle, lc.poolHitParticle })
                 pool.prefab.gameObject.AddComponent<ParticleSystem>();
@@ -271,6 +279,7 @@ namespace AlmostThere.Example
             Block("wall", scene, 12, 9, 2, 12, "Environment");
             Block("endPoint", scene, 30, 1.5f, 2, 3, "End Point");
             Block("spike", scene, -12, 0.5f, 2, 1, "Obstacle", "Spike");
+            Block("bouncingPad", scene, -25, 0.25f, 3, 0.5f, "Bouncing Pad").AddComponent<BouncingPad>(); // past the spike: jump it
             var bottom = Obj("bottomLimit", scene);
             bottom.transform.position = new Vector3(0, -20, 0);
             bottom.AddComponent<BottomLimit>();
@@ -283,6 +292,7 @@ namespace AlmostThere.Example
             Box(trigger, 8, 20, true);
             var ct = Set(trigger.AddComponent<CameraTrigger>(), Fill);
             ct.viewMode = DeadzoneCamera.ViewMode.Up;
+            ct.forceViewMode = true; // entered while running, the player is already outside the dead zone
             ct.topLimit = new CameraLimit { isActive = true, value = 30 };
 
             // the level items stand on an upper floor, out of the way of the run from start to end point
@@ -295,9 +305,6 @@ namespace AlmostThere.Example
             var mo = Set(moving.AddComponent<MovingObject>(), Fill);
             mo.range = 10;
             mo.time = 2;
-            var attached = Block("attachedSpike", scene, -30, up + 5, 1, 1, "Obstacle", "Spike").AddComponent<AttachedObject>();
-            attached.attachToCollider = platform.GetComponent<BoxCollider2D>();
-            attached.attachToSide = AttachedObject.AttachTo.Top;
 
             var triggered = Obj("triggeredMovingObject", scene);
             triggered.transform.position = new Vector3(-15, up + 8, 0);
@@ -313,16 +320,20 @@ namespace AlmostThere.Example
 
             Set(Block("rotatingObject", scene, -5, up + 10, 6, 1, "Obstacle", "Blade").AddComponent<RotatingObject>(), Fill).time = 3;
             Set(Block("intervalRotatingObject", scene, 0, up + 10, 6, 1, "Obstacle", "Blade").AddComponent<IntervalRotatingObject>(), Fill);
-            Set(Block("scalingObject", scene, 5, up + 10, 1, 3, "Obstacle", "Spike").AddComponent<ScalingObject>(), Fill);
+            var scaling = Block("scalingObject", scene, 5, up + 10, 1, 3, "Obstacle", "Spike");
+            Set(scaling.AddComponent<ScalingObject>(), Fill);
+            var attached = Block("attachedSpike", scene, 5, up + 12, 1, 1, "Obstacle", "Spike").AddComponent<AttachedObject>();
+            attached.attachToCollider = scaling.GetComponent<BoxCollider2D>(); // rides the top of the growing pillar
+            attached.attachToSide = AttachedObject.AttachTo.Top;
             var onOff = Block("onOffObject", scene, 10, up + 10, 2, 2, "Obstacle", "Spike");
             var indicator = Obj("indicator", scene);
+            indicator.transform.position = onOff.transform.position;
             indicator.SetActive(false);
             var oo = Set(onOff.AddComponent<OnOffObject>(), Fill);
             oo.indicator = indicator;
             oo.onDuration = 2;
             oo.offDuration = 3;
             Block("fallingObject", scene, 15, up + 3, 4, 1, "Environment").AddComponent<FallingObject>();
-            Block("bouncingPad", scene, 20, up + 0.25f, 3, 0.5f, "Bouncing Pad").AddComponent<BouncingPad>();
             Set(Obj("autoRotator", scene).AddComponent<AutoRotator>(), Fill).RotationSpeed = 90;
 
             var laserObj = Obj("laser", scene, LayerMask.NameToLayer("Laser"));
@@ -347,6 +358,7 @@ namespace AlmostThere.Example
             shooter.poolManager = Make<PoolManager>("missilePool", scene);
             shooter.poolManager.initializedObject = 3;
             var missile = Obj("missile", PrefabHolder, LayerMask.NameToLayer("Obstacle"));
+            missile.SetActive(false); // saved inactive: the pool's copies wake when shot
             missile.tag = "Missile";
             Box(missile, 1, 0.5f);
             missile.AddComponent<Rigidbody2D>().gravityScale = 0;

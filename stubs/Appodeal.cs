@@ -1,5 +1,6 @@
 // Stand-in for Appodeal (AppodealAds.Unity): ads that load a frame after they are asked for, show (shown, then closed
-// a few seconds of unscaled time later; a rewarded one finished first) and calling the game's listeners.
+// a few seconds of unscaled time later; a rewarded one finished first) and calling the game's listeners. A test may set
+// FakeAds.NoFill: then the networks have no ad to give and every load fails (retried while auto-cache is on).
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
 using UnityEngine;
@@ -49,6 +50,7 @@ namespace AppodealAds.Unity.Api
         // Simulated lengths of an ad, in seconds of unscaled time (the game sets Time.timeScale to 0 while one shows).
         private const float INTERSTITIAL_SECONDS = 2f;
         private const float REWARDED_VIDEO_SECONDS = 3f;
+        private const float RETRY_SECONDS = 10f;
         private const int REWARD_AMOUNT = 1;
         private const string REWARD_NAME = "Reward";
 
@@ -67,11 +69,13 @@ namespace AppodealAds.Unity.Api
             public AdState state;
             public int loadAskedAt;
             public float shownFor;
+            public float retryIn;
             public bool autoCache = true;
         }
 
-        private static Ad interstitial = new Ad { type = INTERSTITIAL, label = "interstitial" };
-        private static Ad rewardedVideo = new Ad { type = REWARDED_VIDEO, label = "rewarded video" };
+        // Made on first use (not in initializers): a fresh engine state starts with no ad loaded or showing.
+        private static Ad interstitialAd;
+        private static Ad rewardedVideoAd;
         private static IInterstitialAdListener interstitialListener;
         private static IRewardedVideoAdListener rewardedVideoListener;
         private static int initializedTypes;
@@ -80,6 +84,30 @@ namespace AppodealAds.Unity.Api
         private static LogLevel logLevel = LogLevel.None;
         private static List<string> disabledNetworks = new List<string>();
         private static bool hooked;
+
+        private static Ad interstitial
+        {
+            get
+            {
+                if (interstitialAd == null)
+                {
+                    interstitialAd = new Ad { type = INTERSTITIAL, label = "interstitial" };
+                }
+                return interstitialAd;
+            }
+        }
+
+        private static Ad rewardedVideo
+        {
+            get
+            {
+                if (rewardedVideoAd == null)
+                {
+                    rewardedVideoAd = new Ad { type = REWARDED_VIDEO, label = "rewarded video" };
+                }
+                return rewardedVideoAd;
+            }
+        }
 
         public static void setTesting(bool test)
         {
@@ -210,7 +238,32 @@ namespace AppodealAds.Unity.Api
 
         private static void Step(Ad ad, int now)
         {
-            if (ad.state == AdState.Loading && ad.loadAskedAt < now)
+            if (ad.state == AdState.None && ad.retryIn > 0f)
+            {
+                ad.retryIn -= Time.unscaledDeltaTime;
+                if (ad.retryIn <= 0f)
+                {
+                    Load(ad);
+                }
+            }
+            else if (ad.state == AdState.Loading && ad.loadAskedAt < now && FakeAds.NoFill)
+            {
+                ad.state = AdState.None;
+                ad.retryIn = ad.autoCache ? RETRY_SECONDS : 0f;
+                Engine.Print("[Ads] " + ad.label + " failed to load: no fill");
+                if (ad == interstitial)
+                {
+                    if (interstitialListener != null)
+                    {
+                        interstitialListener.onInterstitialFailedToLoad();
+                    }
+                }
+                else if (rewardedVideoListener != null)
+                {
+                    rewardedVideoListener.onRewardedVideoFailedToLoad();
+                }
+            }
+            else if (ad.state == AdState.Loading && ad.loadAskedAt < now)
             {
                 // Loaded in the first frame after the one it was asked for.
                 ad.state = AdState.Loaded;
@@ -259,5 +312,14 @@ namespace AppodealAds.Unity.Api
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// For tests only: with NoFill set the ad networks have no ad to give, so each load of an ad fails
+    /// (onInterstitialFailedToLoad / onRewardedVideoFailedToLoad) and, with auto-cache on, is tried again later.
+    /// </summary>
+    public static class FakeAds
+    {
+        public static bool NoFill;
     }
 }

@@ -92,12 +92,12 @@ namespace I2.Loc
             return Term;
         }
 
-        // Re-localizes every live Localize component.
+        // Re-localizes every enabled Localize component on an active object; the others localize when enabled.
         static void LocalizeAll()
         {
             foreach (Localize localize in Engine.AllObjects<Localize>())
             {
-                localize.OnLocalize(true);
+                localize.OnLocalize();
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for TextMeshPro (TMPro): text components that keep their text and color (alpha is the color's a),
-// laid out in their RectTransform, and the input field's text.
+// laid out in their RectTransform, and the input field's text, shown in its text component.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,11 +34,23 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] protected TMP_Text m_TextComponent;
 
         public string text
         {
             get { return m_Text; }
-            set { m_Text = value ?? string.Empty; }
+            set
+            {
+                m_Text = value ?? string.Empty;
+                if (m_TextComponent != null) m_TextComponent.text = m_Text;
+            }
+        }
+
+        // The text the field shows what is typed in (wired in the scene).
+        public TMP_Text textComponent
+        {
+            get { return m_TextComponent; }
+            set { m_TextComponent = value; }
         }
     }
 }

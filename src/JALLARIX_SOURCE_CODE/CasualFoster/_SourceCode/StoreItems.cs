@@ -146,6 +146,7 @@ public class StoreItems : MonoBehaviour
         if (!pauseState)
         {
             setInitialEnergy();
+            updateInfo();
             NotificationController.Reset();
         }
         else

@@ -38,7 +38,7 @@ public class WorldSetting : MonoBehaviour
 
     public void setWorldNo()
     {
-        txtWorldNo.text = LocalizationManager.GetTranslation("World") + " " + worldNo;
+        txtWorldNo.text = worldNo.ToString();
     }
 
     public void updateUnlockText()

@@ -350,6 +350,7 @@ public class SettingsWindow : MonoBehaviour
         {
             SetVibration(Value.On);
         }
+        HapticVibration.VibrationEnabled = GetVibration() == Value.On;
         if (PlayerPrefs.GetInt(SETTINGS_QUALITY, -1) == -1)
         {
             if (Application.platform == RuntimePlatform.Android && SystemInfo.graphicsShaderLevel < 50)
