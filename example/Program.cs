@@ -115,14 +115,16 @@ namespace AlmostThere.Example
 
         public static void Tap(string name)
         {
-            var button = Ordered().Where(g => Matches(g, name) && Visible(g)).Select(g => g.GetComponent<Button>())
+            var target = Ordered().Where(g => Matches(g, name) && Visible(g))
+                                  .Select(g => (Selectable)g.GetComponent<Button>() ?? g.GetComponent<Toggle>())
                                   .LastOrDefault(b => b != null && b.interactable);
-            if (button == null)
+            if (target == null)
             {
                 Engine.Print("no active, interactable button " + name);
                 return;
             }
-            button.onClick.Invoke();
+            if (target is Toggle toggle) toggle.isOn = !toggle.isOn; // a check box flips
+            else ((Button)target).onClick.Invoke();
             Engine.Frame();
         }
 
@@ -169,6 +171,8 @@ namespace AlmostThere.Example
             }
             var buttons = all.Select(g => g.GetComponent<Button>()).Where(b => b != null && b.interactable).Select(b => b.name).ToList();
             sb.Append("Buttons: ").Append(string.Join(", ", buttons));
+            var toggles = all.Select(g => g.GetComponent<Toggle>()).Where(t => t != null && t.interactable).Select(t => t.name + (t.isOn ? " [x]" : " [ ]")).ToList();
+            if (toggles.Count > 0) sb.Append("\nToggles: ").Append(string.Join(", ", toggles));
             return sb.ToString();
         }
 
