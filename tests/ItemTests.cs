@@ -96,12 +96,15 @@ public class ItemTests : GameTest
         var trail = player.GetComponent<PlayerTrail>().lr;
         Assert.All(Engine.AllObjects<DynamicLight2D.DynamicLight>(), l => Assert.True(l.gameObject.activeInHierarchy)); // high quality
 
+        var puffs = Item("poolPuffParticle").transform;
+        int landed = puffs.Cast<Transform>().Count(t => t.gameObject.activeSelf); // the landing at the start puffs too
         Run("touch began 500 500");
         Run("touch moved 540 800"); // a jump puffs smoke from the pool at its feet
         Wait(0.05f);
         Assert.True(Saw("play Jump"));
-        var puff = Item("poolPuffParticle").transform.Cast<Transform>().Single(t => t.gameObject.activeSelf);
-        Assert.Equal(0, puff.position.y, 1);
+        var active = puffs.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+        Assert.Equal(landed + 1, active.Count);
+        Assert.All(active, puff => Assert.Equal(0, puff.position.y, 1));
         Run("touch ended 540 800");
         Wait(0.5f);
         Assert.Equal(player.transform.position, shadow.position);

@@ -315,6 +315,9 @@ namespace UnityEngine
         const int MaxSubSteps = 32;
 
         static Dictionary<PairKey, PairInfo> touching = new Dictionary<PairKey, PairInfo>();
+        // A body's velocity before a contact stopped it this step: what OnCollisionEnter2D sees, as Unity's contacts
+        // begin while the bodies still close in.
+        static Dictionary<Rigidbody2D, Vector2> impacts = new Dictionary<Rigidbody2D, Vector2>();
 
         struct PairKey : IEquatable<PairKey>
         {
@@ -352,6 +355,7 @@ namespace UnityEngine
         public static void Simulate(float dt)
         {
             if (dt <= 0f) return;
+            impacts.Clear();
 
             var colliders = new List<Collider2D>();
             foreach (var c in Engine.AllObjects<Collider2D>())
@@ -506,7 +510,10 @@ namespace UnityEngine
             var v = body.velocity;
             float vn = Vector2.Dot(v, normal);
             if (vn < otherSpeed)
+            {
+                if (!impacts.ContainsKey(body)) impacts[body] = v;
                 body.velocity = v + normal * (otherSpeed - vn);
+            }
         }
 
         static bool CanCollide(Rigidbody2D ra, Rigidbody2D rb, bool trigger)
@@ -600,11 +607,37 @@ namespace UnityEngine
                         SendToSides(info, "OnTriggerEnter2D", info.b, info.a);
                     }
                 }
+                else if (was)
+                {
+                    SendCollision(info, "OnCollisionStay2D", true);
+                }
                 else
                 {
-                    SendCollision(info, was ? "OnCollisionStay2D" : "OnCollisionEnter2D", true);
+                    var restoredA = RestoreImpact(info.rbA, info.normalForA);
+                    var restoredB = RestoreImpact(info.rbB, -info.normalForA);
+                    SendCollision(info, "OnCollisionEnter2D", true);
+                    StopAgain(info.rbA, restoredA, info.normalForA);
+                    StopAgain(info.rbB, restoredB, -info.normalForA);
                 }
             }
+        }
+
+        static Vector2? RestoreImpact(Rigidbody2D body, Vector2 normal)
+        {
+            Vector2 before;
+            if (ReferenceEquals(body, null) || !impacts.TryGetValue(body, out before)) return null;
+            float into = Vector2.Dot(before, normal);
+            if (into >= 0f) return null;
+            var v = body.velocity;
+            body.velocity = v + normal * (into - Vector2.Dot(v, normal));
+            return body.velocity;
+        }
+
+        // Unless a script set the velocity meanwhile, the contact stops it again.
+        static void StopAgain(Rigidbody2D body, Vector2? restored, Vector2 normal)
+        {
+            if (restored == null || body.velocity != restored.Value) return;
+            body.velocity = restored.Value - normal * Vector2.Dot(restored.Value, normal);
         }
 
         static void SendExit(PairInfo info)
