@@ -64,9 +64,13 @@ namespace AlmostThere.Example
                     default: Engine.Print("unknown command: " + cmd); break;
                 }
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is NullReferenceException)
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
                 Engine.Print("cannot " + line.Trim() + ": " + e.Message);
+            }
+            catch (Exception e)
+            {
+                Engine.Print("Exception in " + line.Trim() + ": " + e);
             }
         }
 

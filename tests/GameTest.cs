@@ -26,6 +26,8 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
+        // the engine prints what a script throws and goes on, as Unity does; no job may throw
+        Assert.DoesNotContain(Printed, l => l.StartsWith("Exception"));
     }
 
     /// <summary>Launches the game and waits until the menu is up with its HUD and the cloud sync done.</summary>

@@ -80,7 +80,7 @@ namespace UnityEngine.StandIn
             {
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                     foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && go.GetComponent(req) == null && !typeof(Transform).IsAssignableFrom(req))
+                        if (req != null && !req.IsAbstract && go.GetComponent(req) == null && !typeof(Transform).IsAssignableFrom(req))
                             AttachComponent(go, req, true);
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -633,7 +633,12 @@ namespace UnityEngine.StandIn
             CallAll("Update");
             RunCoroutines(false);
             RunInvokes();
-            FrameUpdate?.Invoke();
+            if (FrameUpdate != null)
+                foreach (Action tick in FrameUpdate.GetInvocationList())
+                {
+                    try { tick(); }
+                    catch (Exception e) { Print("Exception in " + tick.Method.DeclaringType.Name + "." + tick.Method.Name + ": " + e); }
+                }
             CallAll("LateUpdate");
             RunCoroutines(true);
             ProcessDestroys();
