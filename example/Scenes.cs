@@ -113,7 +113,15 @@ namespace AlmostThere.Example
             var atc = Make<AllTimeCanvas>("allTimeCanvas", PrefabHolder);
             var outer = PrefabHolder;
             Prefabs(atc.transform);
-            Build<StoreItems>("hud", atc.transform);
+            var hud = Make<StoreItems>("hud", atc.transform);
+            foreach (var part in new[] { "Star", "Energy", "Pass" })
+            {
+                var holder = Rect("rect" + part + "Holder", hud.transform);
+                typeof(StoreItems).GetField("rect" + part + "Holder").SetValue(hud, holder);
+                typeof(StoreItems).GetField("btn" + part).SetValue(hud, Make<Button>("btn" + part, holder));
+                typeof(StoreItems).GetField("txt" + part + "Count").SetValue(hud, Make<TextMeshProUGUI>("txt" + part + "Count", holder));
+            }
+            Fill(hud);
             Build<AlertWindow>("alertWindow", atc.transform);
             Build<ConfirmWindow>("confirmWindow", atc.transform);
             Build<BlockingMSGWindow>("blockingMSGWindow", atc.transform);

@@ -1,8 +1,10 @@
+using System.IO;
+using AlmostThere.Example;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>Job 12's completed window (Next, Restart, Main Menu, the next world) and job 14's recording preview.</summary>
+/// <summary>Job 12's completed window (Next, Restart, Main Menu, the next world), job 14's recording preview, then
+/// sub-features of jobs 9, 10, 17, 26 and 28 that had no test.</summary>
 public class CompletedTests : GameTest
 {
     /// <summary>A returning player with this much of world 1 open plays level 1-<paramref name="level"/> from the menu.</summary>
@@ -46,9 +48,9 @@ public class CompletedTests : GameTest
     }
 
     [Fact]
-    public void RestartCountsAnAttemptNextToAnOpenLevelLoadsItAndMainMenuGoesHome()
+    public void RestartCountsAnAttemptNextToAFreeLevelOpensAndLoadsItAndMainMenuGoesHome()
     {
-        PlayFromMenu(9, ("luw_1", 10));
+        PlayFromMenu(9, ("world_unlocked_1", 1)); // in a world bought with a pass the next level is free
         RunToTheEnd();
         Assert.Contains("txtButtonNext: Next", Show("levelCompletedWindow"));
         Run("tap btnRestart"); Wait(3);
@@ -56,7 +58,7 @@ public class CompletedTests : GameTest
         RunToTheEnd();
         int stars = StoreItems.Instance.currentStarCount;
         Run("tap btnNext"); Wait(3);
-        Assert.Equal(("Level 1-10", 1, stars), (Scene, LevelController.AttemptCount, StoreItems.Instance.currentStarCount));
+        Assert.Equal(("Level 1-10", 1, stars, 10), (Scene, LevelController.AttemptCount, StoreItems.Instance.currentStarCount, SceneController.GetLevelUnlockedInWorld(1)));
         RunToTheEnd();
         Run("tap btnQuit"); Wait(3);
         Assert.Equal("Main", Scene);
@@ -109,5 +111,63 @@ public class CompletedTests : GameTest
         Assert.False(ConfirmWindow.Instance.myElement.isVisible);
         Assert.DoesNotContain(Printed, l => l.StartsWith("[Everyplay]"));
         Assert.False(LevelController.Instance.txtRecording.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AMovingPlatformCarriesThePlayerStandingOnIt() // job 9
+    {
+        StartLevel(1, 9);
+        var player = PlayerController.Instance.transform;
+        var platform = Commands.Find("movingObject/platform", false).transform;
+        player.position = platform.position + new Vector3(0, 5, 0); // it drops onto the platform
+        Wait(0.4f);
+        float dx = player.position.x - platform.position.x, x = platform.position.x;
+        Wait(0.5f);
+        Assert.True(PlayerController.Instance.isGrounded);
+        Assert.NotEqual(x, platform.position.x, 1);
+        Assert.Equal(dx, player.position.x - platform.position.x, 1);
+    }
+
+    [Fact]
+    public void TheLaserKillsWithItsOwnSound() // job 10
+    {
+        StartLevel(1, 9);
+        PlayerController.Instance.transform.position = new Vector3(25, 43, 0);
+        Wait(0.5f);
+        Assert.True(PlayerController.IsDead);
+        Assert.True(Saw("play Death Laser"));
+    }
+
+    [Fact]
+    public void TheEnergyWindowsQuitGoesBackToTheMenu() // job 17
+    {
+        StartLevel(1, 9);
+        StoreItems.Instance.updateEnergyCount(0);
+        Run("tap btnReload"); Wait(3);
+        Assert.True(EnergyRequiredWindow.Instance.myElement.isVisible);
+        Run("tap energyRequiredWindow/btnQuit"); Wait(3);
+        Assert.Equal(("Main", 1f), (Scene, Time.timeScale));
+    }
+
+    [Fact]
+    public void APurchaseMadeOnAnotherDeviceComesFromTheCloudAndHidesEnergy() // job 26
+    {
+        Directory.CreateDirectory(DataPath);
+        File.WriteAllText(Path.Combine(DataPath, "cloud-store.txt"), "made_purchase=1\n");
+        StartToMenu();
+        Assert.True(ShopWindow.HasMadePurchase());
+        Assert.False(StoreItems.Instance.rectEnergyHolder.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AfterTheFirstMoveTutorialAThumbShowsTheSwipeWhileInputWaits() // job 28
+    {
+        StartLevel(1, 1);
+        Run("tap postureHolderButton"); Wait(8);
+        Run("tap btnTutorialWindowClose"); Wait(2);
+        var input = InputController.Instance;
+        Assert.True(input.joystickThumb.activeSelf && InputController.InputDisabled);
+        Wait(5);
+        Assert.False(input.joystickThumb.activeSelf || InputController.InputDisabled);
     }
 }

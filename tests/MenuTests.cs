@@ -175,7 +175,7 @@ public class MenuTests : GameTest
         StartToMenu();
         foreach (var (button, title) in new[] { ("btnStar", "Stars"), ("btnPass", "Pass"), ("btnEnergy", "Energy") })
         {
-            Run("tap hud/" + button); Wait(1);
+            Run("tap " + button); Wait(1);
             Assert.Contains("txtTitle: " + title, Show("confirmWindow"));
             Run("tap confirmWindow/btnOkay"); Wait(1);
             Assert.True(ShopWindow.Instance.uiMyElement.isVisible);

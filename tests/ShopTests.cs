@@ -80,7 +80,7 @@ public class ShopTests : GameTest
         PlayerPrefs.SetString(StoreItems.ENERGY_COUNT_STARTED_AT, DateTime.Now.AddMinutes(-11).Ticks.ToString());
         Run("resume");
         Assert.Equal(StoreItems.MAX_ENERGY_VIDEO, Items.getEnergyCount());
-        Assert.Contains("hud/txtEnergyCount: 240s", Show("hud"));
+        Assert.Contains("hud/rectEnergyHolder/txtEnergyCount: 240s", Show("hud"));
     }
 
     [Fact]

@@ -15,6 +15,6 @@ public class StartTests : GameTest
         Assert.Equal(items.getStarCount() + "<size=26>/20</size>", items.txtStarCount.text);
         Assert.Equal(items.getPassCount().ToString(), items.txtPassCount.text);
         Assert.Equal(items.getEnergyCount() + "s", items.txtEnergyCount.text);
-        Assert.Contains("hud/txtEnergyCount: 240s", Show());
+        Assert.Contains("hud/rectEnergyHolder/txtEnergyCount: 240s", Show());
     }
 }
