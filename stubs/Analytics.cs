@@ -75,8 +75,7 @@ namespace DynamicLight2D
     {
         public enum Light2DType
         {
-            Circular,
-            Spot
+            Circular
         }
 
         public Light2DType light2DType = Light2DType.Circular;
@@ -100,11 +99,8 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public sealed class FoldoutGroupAttribute : Attribute
     {
-        public string GroupName;
-
         public FoldoutGroupAttribute(string groupName)
         {
-            GroupName = groupName;
         }
     }
 }

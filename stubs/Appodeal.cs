@@ -64,7 +64,6 @@ namespace AppodealAds.Unity.Api
 
         private class Ad
         {
-            public int type;
             public string label;
             public AdState state;
             public int loadAskedAt;
@@ -79,9 +78,7 @@ namespace AppodealAds.Unity.Api
         private static IInterstitialAdListener interstitialListener;
         private static IRewardedVideoAdListener rewardedVideoListener;
         private static int initializedTypes;
-        private static string appKey;
         private static bool testing;
-        private static LogLevel logLevel = LogLevel.None;
         private static List<string> disabledNetworks = new List<string>();
         private static bool hooked;
 
@@ -91,7 +88,7 @@ namespace AppodealAds.Unity.Api
             {
                 if (interstitialAd == null)
                 {
-                    interstitialAd = new Ad { type = INTERSTITIAL, label = "interstitial" };
+                    interstitialAd = new Ad { label = "interstitial" };
                 }
                 return interstitialAd;
             }
@@ -103,7 +100,7 @@ namespace AppodealAds.Unity.Api
             {
                 if (rewardedVideoAd == null)
                 {
-                    rewardedVideoAd = new Ad { type = REWARDED_VIDEO, label = "rewarded video" };
+                    rewardedVideoAd = new Ad { label = "rewarded video" };
                 }
                 return rewardedVideoAd;
             }
@@ -116,7 +113,6 @@ namespace AppodealAds.Unity.Api
 
         public static void setLogLevel(LogLevel level)
         {
-            logLevel = level;
         }
 
         public static void setAutoCache(int adTypes, bool autoCache)
@@ -147,7 +143,6 @@ namespace AppodealAds.Unity.Api
 
         public static void initialize(string appKey, int adTypes)
         {
-            Appodeal.appKey = appKey;
             initializedTypes |= adTypes;
             List<string> labels = new List<string>();
             foreach (Ad ad in AdsOf(adTypes))

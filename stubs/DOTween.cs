@@ -527,11 +527,6 @@ namespace DG.Tweening
             return a + (b - a) * p;
         }
 
-        internal static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float p)
-        {
-            return new Vector2(a.x + (b.x - a.x) * p, a.y + (b.y - a.y) * p);
-        }
-
         internal static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float p)
         {
             return new Vector3(a.x + (b.x - a.x) * p, a.y + (b.y - a.y) * p, a.z + (b.z - a.z) * p);

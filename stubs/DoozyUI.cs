@@ -14,19 +14,7 @@ namespace DoozyUI
         public enum MoveDirection
         {
             Left,
-            Right,
-            Top,
-            Bottom,
-            TopLeft,
-            TopCenter,
-            TopRight,
-            MiddleLeft,
-            MiddleCenter,
-            MiddleRight,
-            BottomLeft,
-            BottomCenter,
-            BottomRight,
-            CustomPosition
+            Right
         }
 
         public MoveDirection moveDirection = MoveDirection.Left;

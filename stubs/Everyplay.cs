@@ -8,8 +8,6 @@ using UnityEngine.StandIn;
 
 public static class Everyplay
 {
-    static bool initialized;
-    static bool disableSingleCoreDevices;
     static int maxRecordingMinutes;
     static bool recording;
     static float recordingStartedAt;
@@ -19,12 +17,10 @@ public static class Everyplay
 
     public static void Initialize()
     {
-        initialized = true;
     }
 
     public static void SetDisableSingleCoreDevices(bool state)
     {
-        disableSingleCoreDevices = state;
     }
 
     public static void SetMaxRecordingMinutesLength(int minutes)

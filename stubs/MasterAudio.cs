@@ -106,9 +106,7 @@ namespace DarkTonic.MasterAudio
         {
             NotInScene,
             Stopped,
-            Playing,
-            Paused,
-            Crossfading
+            Playing
         }
 
         static List<PlaylistController> instances = new List<PlaylistController>();

@@ -51,15 +51,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; private set; }
-
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
@@ -144,15 +141,13 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             products.RemoveAll(p => string.Equals(p.id, id, StringComparison.Ordinal));
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
 
     public interface IStoreListener
     {
-        void OnInitializeFailed(InitializationFailureReason error);
-
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
@@ -213,7 +208,6 @@ namespace UnityEngine.Purchasing
             public int askedAt;
             public Action deliver;
             public string purchaseId;
-            public StoreController controller;
         }
 
         private class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
@@ -244,7 +238,6 @@ namespace UnityEngine.Purchasing
                 Queue(new PendingAnswer
                 {
                     purchaseId = productId,
-                    controller = this,
                     deliver = () =>
                     {
                         Engine.Print("[Store] purchase of " + productId + " failed: " + PurchaseFailureReason.PaymentDeclined);
@@ -267,7 +260,6 @@ namespace UnityEngine.Purchasing
                 Engine.Print("[Store] restore transactions asked: nothing to restore");
                 Queue(new PendingAnswer
                 {
-                    controller = this,
                     deliver = () =>
                     {
                         if (callback != null)
@@ -291,7 +283,6 @@ namespace UnityEngine.Purchasing
             Engine.Print("[Store] initializing with " + list.Count + " products");
             Queue(new PendingAnswer
             {
-                controller = controller,
                 deliver = () =>
                 {
                     Engine.Print("[Store] initialized");

@@ -43,10 +43,7 @@ namespace VoxelBusters.NativePlugins
 {
     public enum eCloudDataStoreValueChangeReason
     {
-        SERVER,
-        INITIAL_SYNC,
-        QUOTA_VIOLATION,
-        STORE_ACCOUNT
+        SERVER
     }
 
     // The cloud key-value store: one "key=value" line per key in cloud-store.txt. Writes merge into the file, so a
@@ -423,8 +420,7 @@ namespace VoxelBusters.NativePlugins
 
     public enum eShareResult
     {
-        CLOSED,
-        COMPLETED
+        CLOSED
     }
 
     public class ShareSheet

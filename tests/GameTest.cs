@@ -55,5 +55,5 @@ public abstract class GameTest : IDisposable
 
     protected string Show(string name = null) { return Commands.Show(name); }
 
-    protected static T One<T>() where T : Component { return Engine.AllObjects<T>().Single(c => c.gameObject.activeInHierarchy || true); }
+    protected static T One<T>() where T : Component { return Engine.AllObjects<T>().Single(); }
 }

@@ -38,21 +38,6 @@ namespace UnityEngine
             return b;
         }
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour
-        {
-            foreach (var b in behaviours)
-                if (b is T t) return t;
-            return null;
-        }
-
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            var list = new List<T>();
-            foreach (var b in behaviours)
-                if (b is T t) list.Add(t);
-            return list.ToArray();
-        }
-
         AnimatorStateInfo StateInfo()
         {
             return new AnimatorStateInfo { normalizedTime = normalizedTime, length = StateLength };

@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
-        public int GetInstanceID() { return id; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -31,8 +29,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 
         public override int GetHashCode() { return id; }
@@ -41,23 +37,13 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) { Engine.ScheduleDestroy(obj, t); }
 
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target) { Engine.KeepOnLoad(target); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, true); }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, false); }
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Engine.Clone(original, parent, instantiateInWorldSpace); }
-
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindActive<T>().ToArray(); }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            var all = Engine.FindActive<T>();
-            return all.Count > 0 ? all[0] : null;
-        }
     }
 
     public sealed class GameObject : Object
@@ -66,7 +52,6 @@ namespace UnityEngine
         [NonSerialized] internal Transform transformComponent;
         [NonSerialized] internal bool active = true;
         [NonSerialized] internal bool persistent;
-        [NonSerialized] internal int sceneHandle;
         public int layer;
         public string tag = "Untagged";
 
@@ -75,7 +60,6 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            sceneHandle = Engine.ActiveSceneHandle;
             Engine.Register(this);
             transformComponent = (Transform)Engine.AttachComponent(this, typeof(RectTransform), false);
             foreach (var t in components)
@@ -142,16 +126,6 @@ namespace UnityEngine
             foreach (var child in go.transformComponent.children.ToArray())
                 Collect(child.go, includeInactive, list);
         }
-
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transformComponent; t != null; t = t.parentTransform)
-            {
-                var c = t.go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
     }
 
     public class Component : Object
@@ -161,15 +135,10 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go == null ? null : go.transformComponent; } }
         public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
 
         public bool CompareTag(string t) { return go.tag == t; }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -185,19 +154,12 @@ namespace UnityEngine
     {
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return Engine.StartCoroutine(this, null, methodName); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName, null); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, null, routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null, null); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -235,7 +197,6 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return parentTransform == null ? localScaleField : Vector3.Scale(parentTransform.lossyScale, localScaleField); } }
 
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
@@ -248,11 +209,8 @@ namespace UnityEngine
         }
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
-        public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays) { Engine.Reparent(this, p, worldPositionStays); }
 
         public void SetAsLastSibling()
@@ -261,15 +219,6 @@ namespace UnityEngine
             parentTransform.children.Remove(this);
             parentTransform.children.Add(this);
         }
-
-        public void SetAsFirstSibling()
-        {
-            if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(0, this);
-        }
-
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
 
         public void Rotate(Vector3 eulers) { localRotationField = localRotationField * Quaternion.Euler(eulers); }
 
@@ -290,8 +239,6 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin;
         public Vector2 offsetMax;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
     }
 
     public class YieldInstruction { }
@@ -330,8 +277,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
@@ -343,26 +288,12 @@ namespace UnityEngine
 
     public sealed class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    public sealed class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-    }
-
-    public sealed class SpaceAttribute : PropertyAttribute
-    {
-        public SpaceAttribute() { }
-        public SpaceAttribute(float height) { }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
@@ -370,6 +301,5 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }

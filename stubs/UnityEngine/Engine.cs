@@ -210,7 +210,6 @@ namespace UnityEngine.StandIn
             if (t.parentTransform != null) t.parentTransform.children.Remove(t);
             t.parentTransform = p;
             if (p != null) p.children.Add(t);
-            else t.go.sceneHandle = ActiveSceneHandle;
             if (worldPositionStays)
             {
                 t.position = pos;
@@ -446,8 +445,6 @@ namespace UnityEngine.StandIn
         internal class SceneEntry { public string name; public Action build; }
         internal static List<SceneEntry> scenes = new List<SceneEntry>();
         internal static Scene activeScene;
-        internal static int ActiveSceneHandle;
-        static int nextSceneHandle = 1;
         static int pendingLoad = -1;
 
         public static void RegisterScene(string name, Action build) { scenes.Add(new SceneEntry { name = name, build = build }); }
@@ -470,8 +467,7 @@ namespace UnityEngine.StandIn
             var old = gameObjects.Where(g => !g.destroyed && g.transformComponent.parentTransform == null && !g.persistent).ToList();
             DestroyObjects(old);
             var entry = scenes[index];
-            ActiveSceneHandle = nextSceneHandle++;
-            activeScene = new Scene(entry.name, index, ActiveSceneHandle);
+            activeScene = new Scene(entry.name, index);
             int firstComponent = components.Count;
             Building = true;
             try { entry.build(); }

@@ -7,7 +7,6 @@ using UnityEngine.StandIn;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
@@ -16,8 +15,6 @@ namespace UnityEngine.Events
 
         /// <summary>Scene data: what an inspector would wire, a call of <paramref name="method"/> on <paramref name="target"/>.</summary>
         public void AddPersistentListener(Object target, string method) { persistent.Add((target, method)); }
-
-        public int GetPersistentEventCount() { return persistent.Count; }
 
         protected void InvokePersistent()
         {
@@ -38,28 +35,12 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke()
         {
             InvokePersistent();
             foreach (var l in listeners.ToArray()) l();
-        }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent();
-            foreach (var l in listeners.ToArray()) l(arg0);
         }
     }
 }

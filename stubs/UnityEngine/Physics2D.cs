@@ -11,12 +11,7 @@ namespace UnityEngine
 {
     public class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f;
-        public float bounciness;
-
         public PhysicsMaterial2D() { }
-
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
     public class Rigidbody2D : Component
@@ -168,13 +163,11 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point;
-        public Vector2 normal;
     }
 
     public class Collision2D
     {
         public Collider2D collider;
-        public Collider2D otherCollider;
         public Rigidbody2D rigidbody;
         public ContactPoint2D[] contacts = new ContactPoint2D[0];
 
@@ -193,20 +186,8 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public Vector2 point;
-        public Vector2 normal;
-        public float distance;
 
         public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null) return null;
-                var rb = collider.attachedRigidbody;
-                return rb != null ? rb.transform : collider.transform;
-            }
-        }
 
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
@@ -214,8 +195,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         int mask;
-
-        public int value { get { return mask; } set { mask = value; } }
 
         public static implicit operator int(LayerMask m) { return m.mask; }
 
@@ -249,21 +228,6 @@ namespace UnityEngine
             layer = nextUserLayer++;
             userLayers[layerName] = layer;
             return layer;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            switch (layer)
-            {
-                case 0: return "Default";
-                case 1: return "TransparentFX";
-                case 2: return "Ignore Raycast";
-                case 4: return "Water";
-                case 5: return "UI";
-            }
-            foreach (var pair in userLayers)
-                if (pair.Value == layer) return pair.Key;
-            return string.Empty;
         }
 
         public static int GetMask(params string[] layerNames)
@@ -656,12 +620,12 @@ namespace UnityEngine
 
         static void SendCollision(PairInfo info, string method, bool withContacts)
         {
-            var forA = new Collision2D { collider = info.b, otherCollider = info.a, rigidbody = info.rbB };
-            var forB = new Collision2D { collider = info.a, otherCollider = info.b, rigidbody = info.rbA };
+            var forA = new Collision2D { collider = info.b, rigidbody = info.rbB };
+            var forB = new Collision2D { collider = info.a, rigidbody = info.rbA };
             if (withContacts)
             {
-                forA.contacts = new[] { new ContactPoint2D { point = info.point, normal = info.normalForA } };
-                forB.contacts = new[] { new ContactPoint2D { point = info.point, normal = -info.normalForA } };
+                forA.contacts = new[] { new ContactPoint2D { point = info.point } };
+                forB.contacts = new[] { new ContactPoint2D { point = info.point } };
             }
             SendToSides(info, method, forA, forB);
         }
@@ -695,7 +659,6 @@ namespace UnityEngine
                 if (layer < 0 || layer > 31 || (layerMask & (1 << layer)) == 0) continue;
                 var b = c.bounds;
                 float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
-                Vector2 normal = -d;
                 bool miss = false;
                 for (int axis = 0; axis < 2 && !miss; axis++)
                 {
@@ -713,21 +676,17 @@ namespace UnityEngine
                     if (near > tEnter)
                     {
                         tEnter = near;
-                        normal = axis == 0 ? new Vector2(dir > 0f ? -1f : 1f, 0f) : new Vector2(0f, dir > 0f ? -1f : 1f);
                     }
                     if (far < tExit) tExit = far;
                 }
                 if (miss || tExit - Mathf.Max(tEnter, 0f) <= RayInsideEpsilon) continue;
                 float hitDistance = Mathf.Max(tEnter, 0f);
                 if (hitDistance > distance) continue;
-                if (tEnter < 0f) normal = -d; // started inside
                 if (hitDistance < bestDistance)
                 {
                     bestDistance = hitDistance;
                     best.collider = c;
-                    best.distance = hitDistance;
                     best.point = origin + d * hitDistance;
-                    best.normal = normal;
                 }
             }
             return best;

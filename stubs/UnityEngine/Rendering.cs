@@ -1,7 +1,6 @@
 // Stand-in for Unity's rendering components: nothing is drawn; they keep the state the game sets (cameras, canvases,
 // renderers, particle systems, materials, sprites) and the camera maps world points to the viewport.
 using System;
-using System.Collections.Generic;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -38,22 +37,13 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class Material : Object
     {
-        public Vector2 mainTextureOffset;
-        readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-
         public void SetTextureOffset(string propertyName, Vector2 value)
         {
-            offsets[propertyName] = value;
-            if (propertyName == "_MainTex") mainTextureOffset = value;
         }
-
-        public Vector2 GetTextureOffset(string propertyName) { return offsets.TryGetValue(propertyName, out var v) ? v : Vector2.zero; }
     }
 
     public class Sprite : Object { }
@@ -69,19 +59,16 @@ namespace UnityEngine
         public int sortingLayerID;
         public int sortingOrder;
         public Material sharedMaterial = new Material();
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class LineRenderer : Renderer
     {
         public bool useWorldSpace = true;
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
+        public float startWidth = 1f, widthMultiplier = 1f;
         public Color startColor = Color.white, endColor = Color.white;
         Vector3[] positions = new Vector3[2];
 
@@ -106,10 +93,8 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float rateOverDistanceValue;
-        public bool isPlaying;
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
 

@@ -5,26 +5,22 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         readonly string sceneName;
-        readonly int index, sceneHandle;
+        readonly int index;
 
-        internal Scene(string name, int buildIndex, int handle) { sceneName = name; index = buildIndex; sceneHandle = handle; }
+        internal Scene(string name, int buildIndex) { sceneName = name; index = buildIndex; }
 
         public string name { get { return sceneName; } }
         public int buildIndex { get { return index; } }
-        public int handle { get { return sceneHandle; } }
-        public bool IsValid() { return sceneHandle != 0; }
     }
 
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCountInBuildSettings { get { return Engine.scenes.Count; } }
 
         public static Scene GetActiveScene() { return Engine.activeScene; }
 

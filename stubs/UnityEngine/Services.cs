@@ -23,14 +23,12 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : deltaTimeField; } }
         public static float unscaledTime { get { return unscaledTimeField; } }
         public static float unscaledDeltaTime { get { return unscaledDeltaTimeField; } }
-        public static float realtimeSinceStartup { get { return unscaledTimeField; } }
-        public static float fixedTime { get { return fixedTimeField; } }
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get { return frameCountField; } }
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
@@ -40,7 +38,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static int targetFrameRate = 60;
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string persistentDataPath { get { return Engine.DataPath; } }
 
         public static void OpenURL(string url) { Engine.Print("[App] OpenURL " + url); }
 
@@ -152,14 +149,6 @@ namespace UnityEngine
             return Get(key, 's') ?? defaultValue;
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
@@ -191,20 +180,16 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode
@@ -227,7 +212,6 @@ namespace UnityEngine
         public static bool anyKeyDown { get { return down.Count > 0; } }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
 
         public static float GetAxisRaw(string axisName)
         {
@@ -252,12 +236,10 @@ namespace UnityEngine
             touchList.Clear();
             touchList.Add(new Touch
             {
-                fingerId = 0,
                 position = position,
                 deltaPosition = phase == TouchPhase.Began ? Vector2.zero : position - previous,
                 deltaTime = Engine.FrameTime,
-                phase = phase,
-                tapCount = 1
+                phase = phase
             });
         }
 

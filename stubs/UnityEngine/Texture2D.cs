@@ -14,16 +14,13 @@ namespace UnityEngine
         internal int widthField;
         internal int heightField;
         internal TextureFormat format;
-        internal bool mipChain;
         internal bool hasRead;
-        internal bool applied;
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             widthField = width;
             heightField = height;
             format = textureFormat;
-            this.mipChain = mipChain;
         }
 
         // Copies a rectangle of the screen into the texture at (destX, destY).
@@ -34,7 +31,6 @@ namespace UnityEngine
 
         public void Apply()
         {
-            applied = true;
         }
 
         internal string Describe()
