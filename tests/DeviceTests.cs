@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using AlmostThere.Example;
 using DarkTonic.MasterAudio;
 using UnityEngine.StandIn;
 using Xunit;
@@ -184,9 +183,7 @@ public class DeviceTests : GameTest
         Assert.False(Saw("[Vibrator]"));
 
         // the app is started again: the saved setting still holds
-        Engine.Reset(DataPath);
-        Engine.Printed += Printed.Add;
-        Scenes.Register();
+        Launch();
         StartLevel(1, 6);
         Printed.Clear();
         Jump();

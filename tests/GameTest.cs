@@ -15,7 +15,10 @@ public abstract class GameTest : IDisposable
     protected readonly List<string> Printed = new List<string>();
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "almost-there-test-" + Guid.NewGuid().ToString("N"));
 
-    protected GameTest()
+    protected GameTest() { Launch(); }
+
+    /// <summary>The program starts (again) on this test's data folder.</summary>
+    protected void Launch()
     {
         Engine.Reset(DataPath);
         Engine.Echo = false;

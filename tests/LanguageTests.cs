@@ -1,5 +1,4 @@
 using System;
-using AlmostThere.Example;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -25,9 +24,7 @@ public class LanguageTests : GameTest
         Assert.StartsWith("Nächster Stern in ", FreeStars.Instance.txtNext.text);
 
         // The program ends and starts again on the same data folder.
-        Engine.Reset(DataPath);
-        Engine.Echo = false;
-        Scenes.Register();
+        Launch();
         StartToMenu();
         Assert.Equal("German", I2.Loc.LocalizationManager.CurrentLanguage);
         Run("tap btnSettings");

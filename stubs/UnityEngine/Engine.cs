@@ -338,17 +338,8 @@ namespace UnityEngine.StandIn
                 }
             }
             finally { Building = wasBuilding; }
-            if (!Building && copy.activeInHierarchy) HierarchyChangedForNew(copy);
+            HierarchyChanged(copy, false);
             return map[original];
-        }
-
-        static void HierarchyChangedForNew(GameObject copy)
-        {
-            var all = new List<GameObject>();
-            Subtree(copy, all);
-            foreach (var g in all)
-                foreach (var c in g.components.ToArray())
-                    if (c is Behaviour b && g.activeInHierarchy) Wake(b);
         }
 
         static GameObject CopyStructure(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
