@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
-using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -671,7 +670,8 @@ namespace DG.Tweening
     // Shortcuts on Unity UI components.
     public static class DOTweenModuleUI
     {
-        public static Tweener DOFade(this Image target, float endValue, float duration)
+        // Images and TextMeshPro texts alike: both are Graphics whose color carries the alpha.
+        public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             float start = 0f;
             return DOTween.Add(target, duration,
@@ -714,18 +714,6 @@ namespace DG.Tweening
             return DOTween.Add(target, duration,
                 () => start = target.verticalNormalizedPosition,
                 p => target.verticalNormalizedPosition = DOTween.LerpUnclamped(start, endValue, p));
-        }
-    }
-
-    // Shortcuts on TextMeshPro texts.
-    public static class ShortcutExtensionsTMPText
-    {
-        public static Tweener DOFade(this TMP_Text target, float endValue, float duration)
-        {
-            float start = 0f;
-            return DOTween.Add(target, duration,
-                () => start = target.alpha,
-                p => target.alpha = DOTween.LerpUnclamped(start, endValue, p));
         }
     }
 }
