@@ -164,6 +164,7 @@ namespace AlmostThere.Example
             dz.upDeadZone = new Rect(-8, -30, 16, 30);
             dz.middleDeadZone = new Rect(-8, -15, 16, 30);
             dz.halfVerticalZone = new Rect(-8, -25, 16, 50);
+            dz.cameraMaxSpeed = 40; // catches up with a run after a camera trigger
 
             var specifics = Make<LevelSpecifics>("LevelSpecifics", scene.transform);
             specifics.worldType = (LevelController.World)(world - 1);
@@ -218,7 +219,11 @@ namespace AlmostThere.Example
             lc.pauseWindow.txtUnpauseTimer.transform.SetParent(lc.canvas.transform, false); // the countdown shows after the window hid
             lc.pauseWindow.cgUnpauseTimer = lc.pauseWindow.txtUnpauseTimer.GetComponent<CanvasGroup>();
             foreach (var pool in new[] { lc.poolPuffParticle, lc.poolSparkParticle, lc.poolHitParticle })
-                pool.prefab.gameObject.AddComponent<ParticleSystem>();
+            {
+                var particles = pool.prefab.gameObject.AddComponent<ParticleSystem>();
+                particles.duration = 1;
+                particles.stopAction = ParticleSystemStopAction.Disable; // done, it goes back to its pool
+            }
 
             var input = Build<InputController>("InputController", lc.canvas.transform);
             input.joystickThumb.AddComponent<Image>();
@@ -294,24 +299,28 @@ namespace AlmostThere.Example
 
             var initial = Obj("initialCameraTrigger", scene, 2);
             Box(initial, 30, 30, true);
-            Set(initial.AddComponent<InitialCameraTrigger>(), Fill).bottomLimit = new CameraLimit { isActive = true, value = -5 };
+            Set(initial.AddComponent<InitialCameraTrigger>(), Fill).leftLimit = new CameraLimit { isActive = true, value = 0 }; // met running left from the start
             var trigger = Obj("cameraTrigger", scene, 2);
-            trigger.transform.position = new Vector3(22, 5, 0);
-            Box(trigger, 8, 20, true);
+            trigger.transform.position = new Vector3(-40, 15, 0);
+            Box(trigger, 40, 36, true); // the bouncing pad's way up and the shooter's side
             var ct = Set(trigger.AddComponent<CameraTrigger>(), Fill);
             ct.viewMode = DeadzoneCamera.ViewMode.Up;
             ct.forceViewMode = true; // entered while running, the player is already outside the dead zone
-            ct.topLimit = new CameraLimit { isActive = true, value = 30 };
+            ct.topLimit = new CameraLimit { isActive = true, value = 12 };
 
-            // the level items stand on an upper floor, out of the way of the run from start to end point
-            const float up = 40;
-            Block("upperFloor", scene, 0, up - 1, 120, 2, "Environment");
-            var moving = Obj("movingObject", scene);
-            moving.transform.position = new Vector3(-30, up + 4, 0);
-            var platform = Block("platform", moving.transform, -30, up + 4, 6, 1, "Environment");
+            // the level items stand on an upper floor, out of the way of the run from start to end point; the pad throws
+            // the player up through its gap: onto the shooter's side (left), or, swiping right on the way, onto the rest
+            const float up = 20;
+            Block("upperFloor", scene, -46.5f, up - 1, 27, 2, "Environment");
+            Block("upperFloor", scene, -13, up - 1, 20, 2, "Environment");
+            Block("upperFloor", scene, 14.5f, up - 1, 7, 2, "Environment"); // then the falling part of the floor, then the rest
+            Block("upperFloor", scene, 41, up - 1, 38, 2, "Environment");
+            var moving = Obj("movingObject", scene); // across the floor's hole, a step down: landed on, it carries the player
+            moving.transform.position = new Vector3(2, up - 2, 0);
+            var platform = Block("platform", moving.transform, 2, up - 2, 10, 1, "Environment");
             platform.AddComponent<Rigidbody2D>();
             var mo = Set(moving.AddComponent<MovingObject>(), Fill);
-            mo.range = 10;
+            mo.range = 4;
             mo.time = 2;
 
             var triggered = Obj("triggeredMovingObject", scene);
@@ -326,14 +335,14 @@ namespace AlmostThere.Example
             pressure.layer = 2;
             Wire(Set(pressure.AddComponent<ColliderTrigger>(), Fill).triggerEvent, tmo, "triggered");
 
-            Set(Block("rotatingObject", scene, -5, up + 10, 6, 1, "Obstacle", "Blade").AddComponent<RotatingObject>(), Fill).time = 3;
-            Set(Block("intervalRotatingObject", scene, 0, up + 10, 6, 1, "Obstacle", "Blade").AddComponent<IntervalRotatingObject>(), Fill);
-            var scaling = Block("scalingObject", scene, 5, up + 10, 1, 3, "Obstacle", "Spike");
+            Set(Block("rotatingObject", scene, 30, up + 7, 6, 1, "Obstacle", "Blade").AddComponent<RotatingObject>(), Fill).time = 3; // a jump under it meets it
+            Set(Block("intervalRotatingObject", scene, 38, up + 7, 6, 1, "Obstacle", "Blade").AddComponent<IntervalRotatingObject>(), Fill);
+            var scaling = Block("scalingObject", scene, 5, up + 15, 1, 3, "Obstacle", "Spike");
             Set(scaling.AddComponent<ScalingObject>(), Fill);
-            var attached = Block("attachedSpike", scene, 5, up + 12, 1, 1, "Obstacle", "Spike").AddComponent<AttachedObject>();
+            var attached = Block("attachedSpike", scene, 5, up + 17, 1, 1, "Obstacle", "Spike").AddComponent<AttachedObject>();
             attached.attachToCollider = scaling.GetComponent<BoxCollider2D>(); // rides the top of the growing pillar
             attached.attachToSide = AttachedObject.AttachTo.Top;
-            var onOff = Block("onOffObject", scene, 10, up + 10, 2, 2, "Obstacle", "Spike");
+            var onOff = Block("onOffObject", scene, 10, up + 15, 2, 2, "Obstacle", "Spike");
             var indicator = Obj("indicator", scene);
             indicator.transform.position = onOff.transform.position;
             indicator.SetActive(false);
@@ -341,12 +350,12 @@ namespace AlmostThere.Example
             oo.indicator = indicator;
             oo.onDuration = 2;
             oo.offDuration = 3;
-            Block("fallingObject", scene, 15, up + 3, 4, 1, "Environment").AddComponent<FallingObject>();
+            Block("fallingObject", scene, 20, up - 1, 4, 2, "Environment").AddComponent<FallingObject>();
             Set(Obj("autoRotator", scene).AddComponent<AutoRotator>(), Fill).RotationSpeed = 90;
 
             var laserObj = Obj("laser", scene, LayerMask.NameToLayer("Laser"));
             laserObj.tag = "Laser";
-            laserObj.transform.position = new Vector3(25, up + 12, 0);
+            laserObj.transform.position = new Vector3(48, up + 12, 0); // down to the floor, where the run on it goes
             laserObj.transform.localEulerAngles = new Vector3(0, 0, 180);
             var laser = laserObj.AddComponent<Laser>();
             laser.length = 10;
@@ -356,7 +365,7 @@ namespace AlmostThere.Example
             Set(Obj("laserIndicator", scene).AddComponent<LaserIndicatorObject>(), Fill).laser = laser;
 
             var shooterObj = Obj("shooter", scene);
-            shooterObj.transform.position = new Vector3(35, up + 10, 0);
+            shooterObj.transform.position = new Vector3(-55, up + 12, 0);
             var look = Set(shooterObj.AddComponent<LookAtObject>(), Fill);
             var shooter = shooterObj.AddComponent<ShooterObject>();
             shooter.angleRestriction = look;
@@ -377,8 +386,8 @@ namespace AlmostThere.Example
             shooter.poolManager.prefab = Set(so, Fill);
             Fill(shooter);
             var area = Obj("hitArea", scene, 2);
-            area.transform.position = new Vector3(30, up + 8, 0);
-            Box(area, 20, 16, true);
+            area.transform.position = new Vector3(-46.5f, up + 8, 0);
+            Box(area, 27, 16, true);
             var ct2 = Set(area.AddComponent<ColliderTrigger>(), Fill);
             Wire(ct2.triggerEvent, shooter, "OnEnterHitArea");
             Wire(ct2.triggerExitEvent, shooter, "OnExitHitArea");

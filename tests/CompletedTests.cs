@@ -132,7 +132,7 @@ public class CompletedTests : GameTest
     public void TheLaserKillsWithItsOwnSound() // job 10
     {
         StartLevel(1, 9);
-        PlayerController.Instance.transform.position = new Vector3(25, 43, 0);
+        PlayerController.Instance.transform.position = new Vector3(48, 23, 0);
         Wait(0.5f);
         Assert.True(PlayerController.IsDead);
         Assert.True(Saw("play Death Laser"));

@@ -61,24 +61,24 @@ public class ItemTests : GameTest
         var pool = Item("missilePool").transform;
         var player = PlayerController.Instance.transform;
         Assert.Equal(12, Item("laser").GetComponent<BoxCollider2D>().size.y, 1); // 30 long, cut where it meets the floor
-        Assert.Equal(234.5f, shooter.transform.eulerAngles.z, 0); // looking at the player below, to the left
-        player.position = new Vector3(38, 41, 0);
+        Assert.Equal(330.6f, shooter.transform.eulerAngles.z, 0); // looking at the player below, to the right
+        player.position = new Vector3(-45, 21, 0);
         Wait(0.1f);
         Assert.True(shooter.isInsideHitArea);
-        player.position = new Vector3(0, 41, 0);
+        player.position = new Vector3(-10, 21, 0);
         Wait(0.1f);
         Assert.False(shooter.isInsideHitArea);
         Wait(2);
         Assert.Equal((0, 3), Missiles(pool)); // three made ready, none shot
 
-        player.position = new Vector3(38, 41, 0);
+        player.position = new Vector3(-45, 21, 0);
         for (int i = 0; i < 120 && Missiles(pool).flying == 0; i++) Wait(1 / 60f);
-        Assert.Equal(288.4f, shooter.transform.eulerAngles.z, 0);
+        Assert.Equal(312.3f, shooter.transform.eulerAngles.z, 0);
         var missile = pool.Cast<Transform>().Single(t => t.gameObject.activeSelf);
-        Assert.Equal(288.4f, missile.eulerAngles.z, 0);
-        player.position = new Vector3(31, 41, 0);
+        Assert.Equal(312.3f, missile.eulerAngles.z, 0);
+        player.position = new Vector3(-50, 21, 0);
         Wait(0.1f);
-        Assert.InRange(missile.eulerAngles.z, 240, 280); // it turns after the player
+        Assert.InRange(missile.eulerAngles.z, 270, 310); // it turns after the player
         Wait(0.3f);
         Assert.Equal((0, 3), Missiles(pool)); // it met the floor and went back in the pool
         Assert.Single(Item("poolHitParticle").transform.Cast<Transform>(), t => t.gameObject.activeSelf);
@@ -116,6 +116,27 @@ public class ItemTests : GameTest
         Wait(1);
         Assert.True(PlayerController.IsDead);
         Assert.False(shadow.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APuffGoesBackToItsPoolWhenItsParticlesEndAndIsHandedOutAgain()
+    {
+        StartLevel(1, 9);
+        var pool = Item("poolPuffParticle").transform;
+        Run("touch began 500 500");
+        Run("touch moved 540 800"); // a jump puffs, and so does its landing
+        Wait(0.05f);
+        var puff = pool.Cast<Transform>().Single(t => t.gameObject.activeSelf);
+        Wait(2);
+        Assert.All(pool.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf)); // each went back when its second ran out
+        Assert.Equal(pool, puff.parent);
+        int made = pool.childCount;
+        Run("touch ended 540 800");
+        Run("touch began 500 500");
+        Run("touch moved 540 800");
+        Wait(0.05f);
+        Assert.Single(pool.Cast<Transform>(), t => t.gameObject.activeSelf);
+        Assert.Equal(made, pool.childCount); // handed out again, none made
     }
 
     static (int flying, int pooled) Missiles(Transform pool)

@@ -108,15 +108,12 @@ public class PlayTests : GameTest
         var start = cam.transform.position;
         Wait(0.8f);
         Run("touch moved 720 700"); // jump over the end point, run off the end of the floor
-        bool upMode = false;
         for (int i = 0; i < 80 && !PlayerController.IsDead; i++)
         {
             Wait(0.05f);
             if (PlayerController.IsDead) break;
             Assert.InRange(Pos.x - cam.transform.position.x, 0f, 9f); // the dead zone is 8 to the right
-            upMode |= cam.viewMode == DeadzoneCamera.ViewMode.Up && cam.topLimit.isActive; // the camera trigger
         }
-        Assert.True(upMode);
         Assert.False(PlayerController.EndPointReached);
         Assert.True(PlayerController.IsDead);
         Assert.True(Saw("play Fall Death"));
@@ -127,20 +124,26 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void ABouncingPadThrowsThePlayerUp()
+    public void ABouncingPadThrowsThePlayerUpOntoTheUpperFloorAndCameraTriggersHoldTheCameraAtTheirLimits()
     {
         RunIn(false);
+        var cam = DeadzoneCamera.Instance.transform;
         Wait(0.35f);
         Run("touch moved 280 700"); // jump the spike, land before the pad
-        float top = 0;
-        for (int i = 0; i < 30; i++)
+        Wait(0.3f);
+        Assert.True(Pos.x < -12f); // well left of the dead zone, still in the start's trigger
+        Assert.Equal(0f, cam.position.x); // held at its left limit
+        float top = 0, camTop = 0;
+        for (int i = 0; i < 33; i++)
         {
             Wait(0.05f);
             top = Mathf.Max(top, Pos.y);
+            camTop = Mathf.Max(camTop, cam.position.y);
         }
-        Assert.False(PlayerController.IsDead);
-        Assert.True(top > 20f, "top " + top); // a jump reaches about 6
-        Assert.True(Object.FindObjectsOfType<BouncingPad>()[0].activated);
+        Assert.True(top > 27f, "top " + top); // a jump reaches about 6, the pad more than 27
+        Assert.Equal(21f, Pos.y, 1); // through the gap, onto the upper floor
+        Assert.True(Player.isGrounded);
+        Assert.Equal(12f, camTop, 2); // the pad's trigger holds the camera at its top limit
     }
 
     [Fact]

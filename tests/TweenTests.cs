@@ -76,15 +76,15 @@ public class TweenTests : GameTest
         moving.evtReachedStart.AddListener(() => Log("reachedStart"));
         Wait(1);
         Assert.Empty(events); // it waits for its trigger
-        PlayerController.Instance.transform.position = new Vector3(-15, 42, 0);
+        PlayerController.Instance.transform.position = new Vector3(-15, 22, 0);
         Wait(0.5f);
-        Assert.Equal(new[] { "startedFromStart 48" }, events);
+        Assert.Equal(new[] { "startedFromStart 28" }, events);
         float y = moving.transform.position.y;
-        Assert.InRange(y, 48.5f, 53.5f);
+        Assert.InRange(y, 28.5f, 33.5f);
         Wait(0.6f);
-        Assert.Equal(new[] { "startedFromStart 48", "reachedEnd 54", "startedFromEnd 54" }, events);
+        Assert.Equal(new[] { "startedFromStart 28", "reachedEnd 34", "startedFromEnd 34" }, events);
         Wait(1);
-        Assert.Equal(new[] { "startedFromStart 48", "reachedEnd 54", "startedFromEnd 54", "reachedStart 48", "startedFromStart 48" }, events);
+        Assert.Equal(new[] { "startedFromStart 28", "reachedEnd 34", "startedFromEnd 34", "reachedStart 28", "startedFromStart 28" }, events);
     }
 
     [Fact]
@@ -92,16 +92,16 @@ public class TweenTests : GameTest
     {
         StartLevel(1, 9);
         var falling = Commands.Find("fallingObject", false);
-        PlayerController.Instance.transform.position = new Vector3(15, 46, 0);
+        PlayerController.Instance.transform.position = new Vector3(20, 22, 0);
         Wait(0.5f);
         Assert.True(falling.activeSelf);
         Assert.True(falling.GetComponent<BoxCollider2D>().enabled);
-        Assert.InRange(falling.transform.position.y, 42.9f, 43.1f);
+        Assert.InRange(falling.transform.position.y, 18.9f, 19.1f);
         Wait(1);
         Assert.False(falling.GetComponent<BoxCollider2D>().enabled);
-        Assert.True(falling.transform.position.y < 42);
+        Assert.True(falling.transform.position.y < 18);
         Wait(1);
         Assert.False(falling.activeSelf);
-        Assert.True(falling.transform.position.y <= 43 - 50);
+        Assert.True(falling.transform.position.y <= 19 - 50);
     }
 }

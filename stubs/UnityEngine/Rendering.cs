@@ -90,11 +90,29 @@ namespace UnityEngine
         public void Clear() { clearCount++; }
     }
 
-    public class ParticleSystem : Component
+    public enum ParticleSystemStopAction
+    {
+        None,
+        Disable
+    }
+
+    /// <summary>Plays when its object wakes (play on awake) and on Play(); with the Disable stop action it deactivates
+    /// its object when its duration has run. A Behaviour here only so that the engine wakes and ticks it.</summary>
+    public class ParticleSystem : Behaviour
     {
         public float rateOverDistanceValue;
+        public float duration = 5f;
+        public ParticleSystemStopAction stopAction;
+        float playedAt;
 
-        public void Play() { }
+        void OnEnable() { Play(); }
+
+        public void Play() { playedAt = Time.time; }
+
+        void Update()
+        {
+            if (stopAction == ParticleSystemStopAction.Disable && Time.time >= playedAt + duration) gameObject.SetActive(false);
+        }
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
