@@ -119,7 +119,8 @@ namespace AlmostThere.Example
 
         public static void Tap(string name)
         {
-            var target = Ordered().Where(g => Matches(g, name) && Visible(g))
+            var ordered = Ordered();
+            var target = ordered.Where(g => Matches(g, name) && Visible(g) && !Covered(g, ordered))
                                   .Select(g => (Selectable)g.GetComponent<Button>() ?? g.GetComponent<Toggle>())
                                   .LastOrDefault(b => b != null && b.interactable);
             if (target == null)
@@ -130,6 +131,20 @@ namespace AlmostThere.Example
             if (target is Toggle toggle) toggle.isOn = !toggle.isOn; // a check box flips
             else ((Button)target).onClick.Invoke();
             Engine.Frame();
+        }
+
+        /// <summary>Under the all-time canvas's active modal or blocking rect, which catch the touches: that canvas is
+        /// drawn over the scene's, and in it later ones over earlier ones (the modal itself and what is in it are not covered).</summary>
+        static bool Covered(GameObject go, List<GameObject> ordered)
+        {
+            var canvas = AllTimeCanvas.Instance;
+            if (canvas == null) return false;
+            foreach (var name in new[] { "btnModal", "blockingRect" })
+            {
+                var modal = canvas.transform.Find(name).gameObject;
+                if (modal.activeInHierarchy && (!IsUnder(go, canvas.gameObject) || ordered.IndexOf(go) < ordered.IndexOf(modal))) return true;
+            }
+            return false;
         }
 
         static void Type(string name, string text)

@@ -36,7 +36,6 @@ namespace AlmostThere.Example
             root.AddComponent<Helper>();
             var sc = root.AddComponent<SceneController>();
             root.AddComponent<AdsController>();
-            root.AddComponent<NotificationController>();
             root.AddComponent<RecordingController>();
             Fill(gc);
             sc.screenshotList = new List<Sprite>();
@@ -82,6 +81,8 @@ namespace AlmostThere.Example
             menu.levelWindow = lw;
             menu.allTimeCanvas = AllTimeCanvasPrefab();
             Fill(menu);
+            menu.btnDailyCircuit.gameObject.SetActive(false); // debug buttons, off as in a release build
+            menu.btnLeaderboardCircuit.gameObject.SetActive(false);
             menu.homeUI.gameObject.AddComponent<ResizeForIphoneX>();
             var console = menu.consoleWindow;
             console.txtCommand.transform.SetParent(console.txtInputCommand.transform, false);
@@ -122,6 +123,7 @@ namespace AlmostThere.Example
                 typeof(StoreItems).GetField("txt" + part + "Count").SetValue(hud, Make<TextMeshProUGUI>("txt" + part + "Count", holder));
             }
             Fill(hud);
+            hud.gameObject.AddComponent<NotificationController>(); // starts once StoreItems.Instance is set
             Build<AlertWindow>("alertWindow", atc.transform);
             Build<ConfirmWindow>("confirmWindow", atc.transform);
             Build<BlockingMSGWindow>("blockingMSGWindow", atc.transform);

@@ -93,6 +93,14 @@ public class DeviceTests : GameTest
     }
 
     [Fact]
+    public void APayingPlayersLaunchSchedulesTheNotifications()
+    {
+        Put("PlayerPrefs.txt", "first_time\ti:1", "made_purchase\ti:1");
+        StartToMenu();
+        Assert.Equal(new[] { "Star Unlocked", "Max Stars Unlocked", "Time to Play" }, Scheduled());
+    }
+
+    [Fact]
     public void ALaunchFromADueNotificationIsRecorded()
     {
         Put("notifications.json", "[{\"Title\":\"Time to Play\",\"Body\":\"You are almost there, Play now!\",\"FireDate\":\"" +
@@ -109,6 +117,9 @@ public class DeviceTests : GameTest
         Put("remote-settings.txt", "VersionAndroid=3");
         StartToMenu();
         Assert.Contains("alertWindow/txtTitle: Update Available", Show());
+        Run("tap btnSettings"); // under the alert's modal
+        Assert.True(Saw("no active, interactable button btnSettings"));
+        Assert.False(SettingsWindow.Instance.uiMyElement.isVisible);
         Run("tap btnOkay");
         Run("key Escape");
         Assert.Equal(2, Printed.Count(l => l == "[App] OpenURL " + GameController.ANDROID_URL));

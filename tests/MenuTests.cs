@@ -182,11 +182,14 @@ public class MenuTests : GameTest
             Run("key Escape"); Wait(1);
         }
         var hud = StoreItems.Instance;
-        Run("tap btnLeaderboardCircuit"); Wait(0.5f);
+        Run("tap btnLeaderboardCircuit"); // a debug button, off in the scene
+        Assert.True(Saw("no active, interactable button btnLeaderboardCircuit"));
+        // as the shop's ad and the level window call them
+        StoreItems.AnimateStarIncrease(5, hud.transform); Wait(0.5f);
         Assert.Equal(0, hud.currentStarCount);
         Wait(4);
         Assert.Equal("5<size=26>/20</size>", hud.txtStarCount.text);
-        Run("tap btnDailyCircuit"); Wait(0.5f);
+        StoreItems.AnimateStarDecrease(5); Wait(0.5f);
         Assert.Equal("0<size=26>/20</size>", hud.txtStarCount.text);
         Assert.Contains("txtStarDecrease: -05<sprite=1>", Show("hud"));
         Wait(3);

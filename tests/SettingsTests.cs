@@ -162,14 +162,17 @@ public class SettingsTests : GameTest
         Assert.Equal("Unlocked Every Levels!", Enter("UnlockAll"));
         Assert.Equal(Scenes.Levels.Values.Count(l => l[0] == 3), SceneController.GetLevelUnlockedInWorld(3));
         Enter("GetStar");
+        Run("tap alertWindow/btnOkay"); // the purchase's alert covers the console
         Assert.Equal(20, items.getStarCount());
         Enter("RemoveStar");
         Wait(3);
         Assert.Equal(10, items.getStarCount());
         Enter("GetPass");
+        Run("tap alertWindow/btnOkay");
         Enter("SetEnergy");
         Assert.Equal((4, 10), (items.getPassCount(), items.getEnergyCount()));
         Enter("GetUnlimited");
+        Run("tap alertWindow/btnOkay");
         Assert.Equal(99, items.currentPassCount);
         Assert.Equal("Access Denied!", Enter("Pass ABCDEF")); // keys are made only on the developers' devices
         Assert.Equal("Opened Before!", Enter("OpenedBefore"));

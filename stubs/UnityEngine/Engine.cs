@@ -632,8 +632,16 @@ namespace UnityEngine.StandIn
             Input.EndFrame();
         }
 
+        static bool inBackground;
+
+        /// <summary>Runs that much game time; in the background no frames run, only the real-time clock moves on.</summary>
         public static void Run(float seconds)
         {
+            if (inBackground)
+            {
+                Time.unscaledTimeField += seconds;
+                return;
+            }
             int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames && !QuitRequested; i++) Frame();
         }
@@ -643,6 +651,7 @@ namespace UnityEngine.StandIn
 
         public static void SetApplicationPaused(bool paused)
         {
+            inBackground = paused;
             if (paused)
             {
                 Broadcast("OnApplicationFocus", false);
