@@ -1,7 +1,9 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists the configured products and answers every
-// purchase unpaid (declined); only a test's own call to FakeStore.ApprovePurchase approves one; restore finds nothing.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists the configured products with the prices of its
+// catalogue (US dollars) and answers every purchase unpaid (declined); only a test's own call to
+// FakeStore.ApprovePurchase approves one; restore finds nothing.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.StandIn;
 
 namespace UnityEngine.Purchasing
@@ -68,11 +70,11 @@ namespace UnityEngine.Purchasing
             localizedPrice = price;
         }
 
-        public string localizedPriceString { get; internal set; }
+        public string localizedPriceString { get; private set; }
 
-        public string isoCurrencyCode { get; internal set; }
+        public string isoCurrencyCode { get; private set; }
 
-        public decimal localizedPrice { get; internal set; }
+        public decimal localizedPrice { get; private set; }
     }
 
     public class Product
@@ -198,7 +200,16 @@ namespace UnityEngine.Purchasing
     // unless a test calls ApprovePurchase.
     public static class FakeStore
     {
-        private static Dictionary<string, ProductMetadata> prices = new Dictionary<string, ProductMetadata>();
+        // The store's price list, in US dollars: the products the game lists; each discounted one costs less.
+        private static readonly Dictionary<string, decimal> catalogue = new Dictionary<string, decimal>
+        {
+            { "studio.selvobex.almostthere.stars", 0.99m },
+            { "studio.selvobex.almostthere.1pass", 0.99m },
+            { "studio.selvobex.almostthere.4passes", 2.99m },
+            { "studio.selvobex.almostthere.4passes_disc", 1.49m },
+            { "studio.selvobex.almostthere.unlimited", 5.99m },
+            { "studio.selvobex.almostthere.unlimited_disc", 2.99m }
+        };
         private static List<PendingAnswer> answers = new List<PendingAnswer>();
         private static StoreController current;
         private static bool hooked;
@@ -315,31 +326,12 @@ namespace UnityEngine.Purchasing
             return result;
         }
 
-        /// <summary>
-        /// For tests only: the price the store reports for <paramref name="productId"/> (metadata.localizedPriceString,
-        /// isoCurrencyCode, localizedPrice), for products listed now and from now on. Otherwise prices are empty and zero.
-        /// </summary>
-        public static void SetPrice(string productId, string priceString, string currencyCode, decimal price)
-        {
-            prices[productId] = new ProductMetadata(priceString, currencyCode, price);
-            if (current != null)
-            {
-                Product product = current.products.WithID(productId);
-                if (product != null)
-                {
-                    product.metadata.localizedPriceString = priceString;
-                    product.metadata.isoCurrencyCode = currencyCode;
-                    product.metadata.localizedPrice = price;
-                }
-            }
-        }
-
         private static ProductMetadata MetadataFor(string id)
         {
-            ProductMetadata price;
-            if (prices.TryGetValue(id, out price))
+            decimal price;
+            if (catalogue.TryGetValue(id, out price))
             {
-                return new ProductMetadata(price.localizedPriceString, price.isoCurrencyCode, price.localizedPrice);
+                return new ProductMetadata(price.ToString("0.00", CultureInfo.InvariantCulture), "USD", price);
             }
             return new ProductMetadata(string.Empty, string.Empty, 0m);
         }

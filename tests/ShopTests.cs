@@ -15,6 +15,7 @@ public class ShopTests : GameTest
     {
         StartToMenu();
         Run("tap btnShop");
+        Assert.Contains("txtStarPrice: 0.99 USD", Show("shopWindow"));
         Run("tap btnPurchaseStar");
         Wait(1);
         Assert.Contains("alertWindow/txtTitle: Purchase Failed", Show("alertWindow"));
@@ -124,13 +125,13 @@ public class ShopTests : GameTest
     [Fact]
     public void DuringTheSignUpOfferThePricesAreDiscountedAndRestoreFindsNothing()
     {
-        FakeStore.SetPrice(IAPManager.IAP_4_PASSES, "4.99", "USD", 4.99m);
-        FakeStore.SetPrice(IAPManager.IAP_4_PASSES_DISCOUNT, "2.99", "USD", 2.99m);
         StartToMenu();
         Run("tap btnShop");
         string shop = Show("shopWindow");
-        Assert.Contains("txt4PassesPriceBeforeDiscount: 4.99 USD", shop);
-        Assert.Contains("txt4PassesPrice: 2.99 USD", shop);
+        Assert.Contains("txt4PassesPriceBeforeDiscount: 2.99 USD", shop);
+        Assert.Contains("txt4PassesPrice: 1.49 USD", shop);
+        Assert.Contains("txtUnlimitedPriceBeforeDiscount: 5.99 USD", shop);
+        Assert.Contains("txtUnlimitedPrice: 2.99 USD", shop);
         Assert.Contains("txtOfferEndsInPass: Offer ends in 23h 59m", shop);
         Run("tap btnPurchase4Pass");
         Assert.True(Saw("purchase of " + IAPManager.IAP_4_PASSES_DISCOUNT + " asked"));

@@ -1,4 +1,5 @@
-// Stand-in for Unity's player services: Time (simulated), Application and Screen as the Android device of DESIGN.md,
+// Stand-in for Unity's player services: Time (simulated), Application and Screen as an Android phone (1080x1920 at
+// 440 dpi, unless ALMOST_THERE_SCREEN says another WIDTHxHEIGHT, e.g. 1080x2340),
 // SystemInfo, Debug (printed), PlayerPrefs (saved to a file in the data folder), Resources (text assets shipped in
 // the output's Resources folder) and Input (fed by the example through StandIn.Engine's input calls).
 using System;
@@ -50,10 +51,18 @@ namespace UnityEngine
 
     public static class Screen
     {
-        static int w = 1080, h = 1920;
-        public static int width { get { return w; } }
-        public static int height { get { return h; } }
+        static int w, h; // 0 until read (again after Engine.Reset): ALMOST_THERE_SCREEN, else 1080x1920
+        public static int width { get { Read(); return w; } }
+        public static int height { get { Read(); return h; } }
         public static float dpi { get { return 440f; } }
+
+        static void Read()
+        {
+            if (w != 0) return;
+            var size = (Environment.GetEnvironmentVariable("ALMOST_THERE_SCREEN") ?? "1080x1920").Split('x');
+            w = int.Parse(size[0], CultureInfo.InvariantCulture);
+            h = int.Parse(size[1], CultureInfo.InvariantCulture);
+        }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
