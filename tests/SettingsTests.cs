@@ -64,6 +64,17 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
+    public void ASavedQualityIsKeptAtTheNextLaunch()
+    {
+        OpenSettings();
+        Run("tap btnQuality");
+        Launch();
+        OpenSettings();
+        Assert.Contains("Quality: Low", Show("settingsWindow"));
+        Assert.Equal((540, 960), (Screen.width, Screen.height));
+    }
+
+    [Fact]
     public void LeftHandedChosenInALevelRestartsItMirrored()
     {
         StartLevel(1, 9);

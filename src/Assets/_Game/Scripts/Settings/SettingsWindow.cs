@@ -360,7 +360,7 @@ public class SettingsWindow : MonoBehaviour
         }
         else
         {
-            SetQuality(Quality.High);
+            SetQuality(GetQuality());
         }
     }
 
