@@ -51,18 +51,11 @@ namespace UnityEngine
 
     public static class Screen
     {
-        static int w, h; // 0 until read (again after Engine.Reset): ALMOST_THERE_SCREEN, else 1080x1920
-        public static int width { get { Read(); return w; } }
-        public static int height { get { Read(); return h; } }
+        static readonly string[] size = (Environment.GetEnvironmentVariable("ALMOST_THERE_SCREEN") ?? "1080x1920").Split('x');
+        static int w = int.Parse(size[0], CultureInfo.InvariantCulture), h = int.Parse(size[1], CultureInfo.InvariantCulture);
+        public static int width { get { return w; } }
+        public static int height { get { return h; } }
         public static float dpi { get { return 440f; } }
-
-        static void Read()
-        {
-            if (w != 0) return;
-            var size = (Environment.GetEnvironmentVariable("ALMOST_THERE_SCREEN") ?? "1080x1920").Split('x');
-            w = int.Parse(size[0], CultureInfo.InvariantCulture);
-            h = int.Parse(size[1], CultureInfo.InvariantCulture);
-        }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
