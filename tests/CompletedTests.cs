@@ -85,6 +85,17 @@ public class CompletedTests : GameTest
     }
 
     [Fact]
+    public void TheFinalLevelWithNoNextOneStillCountsItsStarsAndItsWindowCanBeLeft()
+    {
+        StartLevel(3, 10);
+        RunToTheEnd();
+        Assert.Equal(2, StoreItems.Instance.currentStarCount); // the two stars won come to the count
+        Assert.False(One<LevelCompletedWindow>().btnAds.gameObject.activeSelf); // no ad offered for them
+        Run("tap btnQuit"); Wait(3);
+        Assert.Equal("Main", Scene);
+    }
+
+    [Fact]
     public void StoppingARecordingInPauseOffersAPreviewWhoseWatchShowsItAndDiscardDropsIt()
     {
         StartLevel(1, 6);

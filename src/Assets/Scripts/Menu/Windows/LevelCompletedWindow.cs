@@ -101,13 +101,13 @@ public class LevelCompletedWindow : MonoBehaviour {
 		});
 
         btnAds.onClick.AddListener(() => {
-            btnAds.interactable = false;
-            btnNext.interactable = false;
-            btnQuit.interactable = false;
-            btnRestart.interactable = false;
-            imgWatchAds.gameObject.SetActive(false);
-
             if(receivedStarOnThisSession > 0){
+                btnAds.interactable = false;
+                btnNext.interactable = false;
+                btnQuit.interactable = false;
+                btnRestart.interactable = false;
+                imgWatchAds.gameObject.SetActive(false);
+
                 AdsController.ShowRewardVideo(LocalizationManager.GetTranslation("Ads To Retrieve Reward"), () => {
 
                     AllTimeCanvas.Instance.startBlockingAllActions();
@@ -440,7 +440,6 @@ public class LevelCompletedWindow : MonoBehaviour {
 
 		if(nextLevelInfo[0] == 0){
             btnNext.interactable = false;
-            return;
         }else{
             int unlockedLevel = SceneController.GetLevelUnlockedInWorld(nextLevelInfo[0]);
 
