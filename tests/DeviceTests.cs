@@ -136,6 +136,11 @@ public class DeviceTests : GameTest
         Assert.Equal(first.ToString(), Cloud("first_opened_at"));
         Assert.Equal(new DateTime(first).AddHours(2), DiscountOffer.DiscountEndTime);
         Assert.Contains("discountOffer/txtOfferEndsIn: Offer ends in \\n01h 59m", Show());
+
+        File.Delete(Path.Combine(DataPath, "PlayerPrefs.txt")); // installed anew: the cloud still has the first open time
+        Launch();
+        StartToMenu();
+        Assert.Equal(first, SceneController.GetFirstOpenedAt());
     }
 
     [Fact]

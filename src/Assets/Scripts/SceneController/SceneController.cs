@@ -348,7 +348,7 @@ public class SceneController : MonoBehaviour {
 
         //Checking first opened at
         long val1 = NPBinding.CloudServices.GetLong(SceneController.FIRST_OPENED_AT);
-        if (val1 > 0 && SceneController.GetFirstOpenedAt() >= val1)
+        if (val1 > 0 && (SceneController.GetFirstOpenedAt() == 0 || SceneController.GetFirstOpenedAt() >= val1))
         {
             SceneController.SetFirstOpenedAt(val1);
         }
