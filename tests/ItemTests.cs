@@ -88,6 +88,21 @@ public class ItemTests : GameTest
     }
 
     [Fact]
+    public void AShotWithNoTrailStillHidesAndGoesBackToItsPoolWhenItHits()
+    {
+        StartLevel(1, 9);
+        var pool = Item("missilePool").transform;
+        foreach (Transform t in pool)
+        {
+            t.GetComponent<ShootingObject>().hasTrail = false;
+            Object.Destroy(t.GetComponent<TrailRenderer>());
+        }
+        PlayerController.Instance.transform.position = new Vector3(-45, 21, 0);
+        WaitUntil(() => Missiles(pool).flying == 1, 2);
+        WaitUntil(() => Missiles(pool).flying == 0, 2);
+    }
+
+    [Fact]
     public void AJumpTakesAPuffFromItsPoolShadowAndTrailFollowAndLightsShine()
     {
         StartLevel(1, 9);

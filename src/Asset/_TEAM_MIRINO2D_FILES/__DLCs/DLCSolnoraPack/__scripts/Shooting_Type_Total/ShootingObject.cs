@@ -40,7 +40,8 @@ public class ShootingObject : PoolableObject
     {
         gameObject.SetActive(false);
         particleBurst.gameObject.SetActive(false);
-        trail.Clear();
+        if (hasTrail)
+            trail.Clear();
     }
 
     void OnEnable()
@@ -106,7 +107,8 @@ public class ShootingObject : PoolableObject
 		
 		isDestroyed = true;
         sr.enabled = false;
-        trail.enabled = false;
+        if (hasTrail)
+            trail.enabled = false;
 
         PoolableObject hp = LevelController.Instance.poolHitParticle.retrieveObject();
         if (coll.contacts.Length > 0)
