@@ -408,7 +408,7 @@ public class PlayerController : MonoBehaviour
 					CancelInvoke ("resetGravityScale");
 				Invoke ("resetGravityScale", GRAVITY_STOP_TIME_FOR_WALL_HUGGING);
 
-				wallDirection = coll.contacts [0].point.x > trans.position.x ? Direction.Left : Direction.Right;
+				wallDirection = coll.contacts [0].point.x > trans.position.x ? Direction.Right : Direction.Left;
 				playSparkParticle (coll.contacts [0].point, wallDirection == Direction.Right ? Direction.Left : Direction.Right);
 
 				MasterAudio.PlaySoundAndForget ("Wall Touch");

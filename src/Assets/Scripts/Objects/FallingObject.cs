@@ -13,7 +13,7 @@ public class FallingObject : MonoBehaviour {
 
     void fallDown() {
         boxColl.enabled = false;
-        DOTween.Kill(gameObject, false);
+        DOTween.Kill(transform, false);
         gameObject.transform.DOLocalMoveY(transform.localPosition.y - 50f, 1f).SetEase(Ease.InSine).OnComplete(() => {
             gameObject.SetActive(false);
             transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y - 50, transform.localPosition.z);

@@ -123,14 +123,14 @@ public class MovingObject : MonoBehaviour
 
     void onComplete()
     {
-        if (loopDisabled)
-            return;
-		
 		//invoke an event
         if (term == 0)
             evtReachedStart.Invoke();
         else
             evtReachedEnd.Invoke();
+
+        if (loopDisabled)
+            return;
 
         Invoke("move", intervalDelay);
     }

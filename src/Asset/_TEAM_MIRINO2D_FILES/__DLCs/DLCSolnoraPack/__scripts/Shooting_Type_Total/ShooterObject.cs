@@ -235,8 +235,9 @@ public class ShooterObject : MonoBehaviour
             if (IsInvoking("checkIfPlayerIsSeen"))
                 CancelInvoke("checkIfPlayerIsSeen");
 
-            trackingLine.DOColor(new Color2(trackingLineColor, trackingLineColor),
-                                 new Color2(trackingLineOffColor, trackingLineOffColor), 1).SetEase(Ease.InOutBack);
+            if (trackingLine != null)
+                trackingLine.DOColor(new Color2(trackingLineColor, trackingLineColor),
+                                     new Color2(trackingLineOffColor, trackingLineOffColor), 1).SetEase(Ease.InOutBack);
         }
     }
 }
