@@ -109,6 +109,7 @@ public class AdsController : MonoBehaviour, IInterstitialAdListener, IRewardedVi
 					}
 				}
 			}, 15f);
+			return;
 		}
 
 		if( type == AdsType.Interstitial )

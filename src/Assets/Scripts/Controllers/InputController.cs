@@ -328,7 +328,7 @@ public class InputController: MonoBehaviour {
         joystick.anchoredPosition = new Vector2(Mathf.Clamp(joystick.anchoredPosition.x, joystickUISwipeAreaSize.xMin, joystickUISwipeAreaSize.xMax), Mathf.Clamp(joystick.anchoredPosition.y, joystickUISwipeAreaSize.yMin, joystickUISwipeAreaSize.yMax));
 
         if (IsTouching) {
-            if (!DOTween.IsTweening(joystickCanvasGroup.gameObject))
+            if (DOTween.IsTweening(joystickCanvasGroup.gameObject))
             {
                 DOTween.Kill(joystickCanvasGroup.gameObject);
             }
@@ -396,7 +396,7 @@ public class InputController: MonoBehaviour {
 		invalidAreaLastShowAt = Time.time;
 		HapticVibration.TriggerWarning ();
 
-        if ((SceneController.GetCurrentSceneIndex() > 20 && SceneController.GetCurrentSceneIndex() < 8))
+        if ((SceneController.GetCurrentSceneIndex() > 20 || SceneController.GetCurrentSceneIndex() < 8))
             return;
 
         EventListeners.SwipedInvalidArea();
