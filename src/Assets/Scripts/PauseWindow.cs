@@ -255,6 +255,10 @@ public class PauseWindow : MonoBehaviour
         {
             imgLevel.transform.localScale = new Vector3(-Mathf.Abs(imgLevel.transform.localScale.x), imgLevel.transform.localScale.y, imgLevel.transform.localScale.z);
         }
+        else
+        {
+            imgLevel.transform.localScale = new Vector3(Mathf.Abs(imgLevel.transform.localScale.x), imgLevel.transform.localScale.y, imgLevel.transform.localScale.z);
+        }
 
         //Recording stuff
         if (RecordingController.HasRequestedRecording())

@@ -145,6 +145,8 @@ public class LevelWindow : MonoBehaviour
         {
             ok = true;
             delay = 0;
+            if (SceneController.GetLevelUnlockedInWorld(currentWorldNo) < currentLevelNo)
+                SceneController.SetLevelUnlockedInWorld(currentWorldNo, currentLevelNo, true, true);
         }
 
         if (ok)
@@ -315,6 +317,10 @@ public class LevelWindow : MonoBehaviour
         if (SettingsWindow.IsLeftHanded())
         {
             inner.imgLevel.transform.localScale = new Vector3(-Mathf.Abs(inner.imgLevel.transform.localScale.x), inner.imgLevel.transform.localScale.y, inner.imgLevel.transform.localScale.z);
+        }
+        else
+        {
+            inner.imgLevel.transform.localScale = new Vector3(Mathf.Abs(inner.imgLevel.transform.localScale.x), inner.imgLevel.transform.localScale.y, inner.imgLevel.transform.localScale.z);
         }
     }
     void setPagination()
