@@ -135,8 +135,8 @@ public class Helper : MonoBehaviour
         DateTime d1 = new DateTime(timeTo);
         TimeSpan t = d1 - System.DateTime.Now;
 
-        if (t.Hours > 0 || forceHour)
-            return string.Format("{0:D2}H {1:D2}Min", t.Hours, t.Minutes);
+        if ((int)t.TotalHours > 0 || forceHour)
+            return string.Format("{0:D2}H {1:D2}Min", (int)t.TotalHours, t.Minutes);
         return string.Format("{0:D2} Min", t.Minutes);
     }
 

@@ -303,7 +303,7 @@ public class StoreItems : MonoBehaviour
     }
     void setTotalStarEver(int total)
     {
-        if (total > getTotalStarEver())
+        if (total >= getTotalStarEver())
         {
             PlayerPrefs.SetInt(STAR_COUNT_TOTAL, total);
             NPBinding.CloudServices.SetLong(STAR_COUNT_TOTAL, total);
@@ -357,7 +357,7 @@ public class StoreItems : MonoBehaviour
     }
     void setTotalPassEver(int total)
     {
-        if (total > getTotalPassEver())
+        if (total >= getTotalPassEver())
         {
             PlayerPrefs.SetInt(PASS_COUNT_TOTAL, total);
             NPBinding.CloudServices.SetLong(PASS_COUNT_TOTAL, total);

@@ -163,6 +163,7 @@ public class ConsoleWindow : MonoBehaviour
         else if (cmd.IndexOf(CMD_UNLOCK) == 0)
         {
 			int i = cmd.IndexOf("-");
+			if (i < 1 || !int.TryParse(cmd.Substring(i-1,1), out _) || !int.TryParse(cmd.Substring(i+1), out _)) return;
 			Debug.Log("W: " + cmd.Substring(i-1,1));
 	        int w = int.Parse(cmd.Substring(i-1,1));
 	        Debug.Log("L: " + cmd.Substring(i+1));
@@ -303,7 +304,7 @@ public class ConsoleWindow : MonoBehaviour
         }
         else if (cmd.IndexOf(CMD_VIBRATION) == 0)
         {
-            int value = int.Parse(cmd.Substring(CMD_VIBRATION.Length));
+            if (!int.TryParse(cmd.Substring(CMD_VIBRATION.Length), out int value)) return;
             Debug.Log("Value: " + value);
             txtConsole.text += "\nValue: " + value;
             HapticVibration.SelectionValue = value;

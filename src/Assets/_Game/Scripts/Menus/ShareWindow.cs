@@ -61,6 +61,8 @@ public class ShareWindow : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
+        if (tex != null)
+            Destroy(tex);
         tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         tex.Apply();
