@@ -163,11 +163,11 @@ public class ConsoleWindow : MonoBehaviour
         else if (cmd.IndexOf(CMD_UNLOCK) == 0)
         {
 			int i = cmd.IndexOf("-");
-			if (i < 1 || !int.TryParse(cmd.Substring(i-1,1), out _) || !int.TryParse(cmd.Substring(i+1), out _)) return;
+			if (i < 1) return;
 			Debug.Log("W: " + cmd.Substring(i-1,1));
-	        int w = int.Parse(cmd.Substring(i-1,1));
+	        if (!int.TryParse(cmd.Substring(i-1,1), out int w)) return;
 	        Debug.Log("L: " + cmd.Substring(i+1));
-			int l = int.Parse(cmd.Substring(i+1));
+			if (!int.TryParse(cmd.Substring(i+1), out int l)) return;
 
             SceneController.SetLevelUnlockedInWorld(w, l, true, true);
             MenuController.Instance.resetLevelList();
