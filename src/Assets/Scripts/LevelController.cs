@@ -104,8 +104,8 @@ public class LevelController : MonoBehaviour {
         lights2d.AddRange(FindObjectsOfType<DynamicLight>());
 
         if(SettingsWindow.GetQuality(2) != SettingsWindow.Quality.High) {
-            foreach (DynamicLight a2d in lights2d) {
-                a2d.gameObject.SetActive(false);
+            foreach (DynamicLight light2d in lights2d) {
+                light2d.gameObject.SetActive(false);
             }
         }
 
@@ -291,9 +291,9 @@ public class LevelController : MonoBehaviour {
 
     public static void PlayerActiveStateChanged(bool val) {
         if(val || PlayerController.IsDead || PlayerController.EndPointReached) {
-            foreach (DynamicLight a2d in Instance.lights2d) {
-                if(a2d.light2DType == DynamicLight.Light2DType.Circular) {
-                    a2d.Rebuild();
+            foreach (DynamicLight light2d in Instance.lights2d) {
+                if(light2d.light2DType == DynamicLight.Light2DType.Circular) {
+                    light2d.Rebuild();
                 }
             }
         }

@@ -49,7 +49,7 @@ public class PlayerController : MonoBehaviour
 	public float speedForReachingMaxSpeed = 10.0f;
 	public float maxDownwardSpeed = -40.0f;
 	public ParticleSystem maxSpeedSmoke;
-	ParticleSystem.EmissionModule msipe;
+	ParticleSystem.EmissionModule maxSpeedSmokeEmission;
 	public ParticleSystem maxSpeedIndicator;
 	bool maxSpeedDisabled;
 
@@ -133,7 +133,7 @@ public class PlayerController : MonoBehaviour
 		trailRoot = trail.transform.parent;
 		trail.sortingLayerID = spRend.sortingLayerID;
 
-		msipe = maxSpeedSmoke.emission;
+		maxSpeedSmokeEmission = maxSpeedSmoke.emission;
 
 		trans = gameObject.transform;
 
@@ -726,9 +726,9 @@ public class PlayerController : MonoBehaviour
 	void changeScaleBasedOnVelocity ()
 	{
 		if (Mathf.Abs (rigid.velocity.x) >= maxXSpeed && isGrounded) {
-			msipe.rateOverDistance = new ParticleSystem.MinMaxCurve (5);
+			maxSpeedSmokeEmission.rateOverDistance = new ParticleSystem.MinMaxCurve (5);
 		} else {
-			msipe.rateOverDistance = new ParticleSystem.MinMaxCurve (0);
+			maxSpeedSmokeEmission.rateOverDistance = new ParticleSystem.MinMaxCurve (0);
 		}
 	}
 

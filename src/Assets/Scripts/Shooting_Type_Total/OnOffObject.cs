@@ -43,11 +43,11 @@ public class OnOffObject : MonoBehaviour
         indicator.gameObject.SetActive(true);
 
         float blinkTime = 0.5f;
-        float myFloat = 0;
+        float blinkStep = 0;
         //constantly blinking indicator
-        indicatorTween = DOTween.To(() => myFloat, x => myFloat = x, 6, blinkTime).OnUpdate(() =>
+        indicatorTween = DOTween.To(() => blinkStep, x => blinkStep = x, 6, blinkTime).OnUpdate(() =>
         {
-            float blinkCount = Mathf.Floor(myFloat) % 2;
+            float blinkCount = Mathf.Floor(blinkStep) % 2;
 
             if (indicator == null)
                 return;
