@@ -87,7 +87,7 @@ public class StoreItems : MonoBehaviour
 
             btnEnergy.onClick.AddListener(delegate
             {
-                ConfirmWindow.ShowMsg(Helper.GetTranslationWithParams("Energy Timer Text", new string[1] { ((int)(ENERGY_REFILLS_AFTER / 60)).ToString() }), LocalizationManager.GetTranslation("Energy Timer"), LocalizationManager.GetTranslation("Shop"), LocalizationManager.GetTranslation("Close"), delegate
+                ConfirmWindow.ShowMsg(Helper.GetTranslationWithParams("Energy Timer Text", new string[1] { (ENERGY_REFILLS_AFTER / 60).ToString() }), LocalizationManager.GetTranslation("Energy Timer"), LocalizationManager.GetTranslation("Shop"), LocalizationManager.GetTranslation("Close"), delegate
                 {
                     if(MenuController.Instance != null)
                     {

@@ -41,7 +41,6 @@ public class FallingObject : MonoBehaviour {
                             dir = PlayerController.Direction.Left;
                         }
                     }
-                    var angle = Vector2.Angle(Vector2.up, normal);
                     PlayerController.Instance.playSparkParticle(coll.contacts[0].point, dir);
                 }
             }

@@ -91,9 +91,9 @@ public class Laser : MonoBehaviour
 			RaycastHit2D ray = Physics2D.Raycast(transform.position,
 								Vector3.Cross(transform.right, -transform.forward),         //3d version of cross in 2d
 								length,
-								(int)LevelController.Instance.laserHitLayerMask);
+								LevelController.Instance.laserHitLayerMask);
 
-			if(ray != null && ray.collider != null)
+			if(ray.collider != null)
 			{
 				float len = Vector2.Distance(transform.position, ray.point);                    //dist btw 2 points
 				updateLength( len );

@@ -97,9 +97,9 @@ public class ShooterObject : MonoBehaviour
                                 || Mathf.Abs(lastAngleAtLineDrawn - trans.eulerAngles.z) > 3f))))
         {
             RaycastHit2D ray = Physics2D.Raycast(trackingLineTrans.position,
-                                                 trans.right, TRACKING_LINE_LENGTH, (int)LevelController.Instance.laserHitLayerMask);
+                                                 trans.right, TRACKING_LINE_LENGTH, LevelController.Instance.laserHitLayerMask);
 
-            if (ray != null && ray.collider != null)
+            if (ray.collider != null)
             {
                 float len = Vector2.Distance(trackingLineTrans.position, ray.point);
                 setTrackingLineLength(len);
@@ -133,13 +133,11 @@ public class ShooterObject : MonoBehaviour
         }
 		
 		RaycastHit2D ray = Physics2D.Raycast(trans.position, globalNormDir, dist.magnitude,
-											 (int)LevelController.Instance.playerSeenLayerMask);
-
-		RaycastHit2D hit = ray;
+											 LevelController.Instance.playerSeenLayerMask);
 		
         if (ray) 
         {
-			if (hit && hit.collider != null && hit.collider.gameObject == PlayerController.Instance.gameObject)
+			if (ray.collider != null && ray.collider.gameObject == PlayerController.Instance.gameObject)
             {
                 //if we were not shooting already
                 if (Time.time > lastShotAt + intervalDelay)

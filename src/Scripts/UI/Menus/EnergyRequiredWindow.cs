@@ -92,7 +92,7 @@ public class EnergyRequiredWindow : MonoBehaviour
     private void updateRefillTime()
     {
         long remainingTimeToRefilEnergy = StoreItems.Instance.getRemainingTimeToRefilEnergy();
-        txtRefillTime.text = Helper.GetTranslationWithParams("Energy Auto Refill Time", string.Format("<color=#D25353>{0:D2}:{1:D2}</color>",(int)((remainingTimeToRefilEnergy/60)), (int)(remainingTimeToRefilEnergy % 60)));
+        txtRefillTime.text = Helper.GetTranslationWithParams("Energy Auto Refill Time", string.Format("<color=#D25353>{0:D2}:{1:D2}</color>",remainingTimeToRefilEnergy / 60, remainingTimeToRefilEnergy % 60));
 
         if (remainingTimeToRefilEnergy <= 0)
         {
