@@ -237,7 +237,7 @@ public class Helper : MonoBehaviour
 
         float threshold = 5;
 
-        if (SettingsWindow.GetQuality(2) == 0)
+        if (SettingsWindow.GetQuality(2) == SettingsWindow.Quality.Low)
             threshold /= 2;
 
         if (Screen.width/Screen.dpi > threshold)

@@ -252,9 +252,9 @@ public class ShopWindow : MonoBehaviour
 	{
 		int starCount = FreeStars.GetCurrentStarCount();
 
-		txtFreeStarCount.text = "<size=50>x</size> " + starCount + "/" + 5;
+		txtFreeStarCount.text = "<size=50>x</size> " + starCount + "/" + FreeStars.FREE_STAR_MAX;
 
-		if(starCount == 5)
+		if(starCount == FreeStars.FREE_STAR_MAX)
 		{
 			txtFreeStarNextTime.text = LocalizationManager.GetTranslation("Max Reached");
 		}

@@ -208,15 +208,15 @@ public class ConsoleWindow : MonoBehaviour
 		}
 	    else if (cmd.Equals(CMD_TOGGLE_FACE))
 	    {
-		    if (PlayerPrefs.GetInt("show_face", 0) == 1)
+		    if (PlayerPrefs.GetInt(PlayerController.SHOW_FACE, 0) == 1)
 		    {
-			    PlayerPrefs.SetInt("show_face", 0);
+			    PlayerPrefs.SetInt(PlayerController.SHOW_FACE, 0);
                 txtConsole.text += "\nFace will be hidden!";
                 Debug.Log("Face will be hidden!");
 		    }
 		    else
 		    {
-			    PlayerPrefs.SetInt("show_face", 1);
+			    PlayerPrefs.SetInt(PlayerController.SHOW_FACE, 1);
                 txtConsole.text += "\nFace will be shown!";
                 Debug.Log("Face will be shown!");
             }

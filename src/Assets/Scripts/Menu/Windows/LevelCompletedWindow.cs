@@ -418,13 +418,13 @@ public class LevelCompletedWindow : MonoBehaviour {
 
 			if(bestTime <= LevelSpecifics.Instance.thirdStarTime || Helper.ApproximatelyEqual(bestTime, LevelSpecifics.Instance.thirdStarTime)){
 				receivedStar = 3;
-				SceneController.SetLevelCompletionStat(currentLevelIndex, 3);
+				SceneController.SetLevelCompletionStat(currentLevelIndex, SceneController.LEVEL_STAT_3_STAR);
 			}else if(bestTime <= LevelSpecifics.Instance.secondStarTime || Helper.ApproximatelyEqual(bestTime, LevelSpecifics.Instance.secondStarTime)){
 				receivedStar = 2;
-				SceneController.SetLevelCompletionStat(currentLevelIndex, 2);
+				SceneController.SetLevelCompletionStat(currentLevelIndex, SceneController.LEVEL_STAT_2_STAR);
 			}else{
 				receivedStar = 1;
-				SceneController.SetLevelCompletionStat(currentLevelIndex, 1);
+				SceneController.SetLevelCompletionStat(currentLevelIndex, SceneController.LEVEL_STAT_1_STAR);
 			}
 		}
 
