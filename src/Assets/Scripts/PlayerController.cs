@@ -272,7 +272,7 @@ public class PlayerController : MonoBehaviour
 		if (!isActive)
 			return;
 
-		if (rigid.velocity.y > TIME_TO_IGNORE_WALL_JUMP_AFTER_FALLING_HUG && isGrounded) {
+		if (rigid.velocity.y > 0.1f && isGrounded) {
 			isGrounded = false;
 		} else {
 

@@ -229,7 +229,7 @@ public class StoreItems : MonoBehaviour
                 }
             });
             star.DOLocalRotate(new Vector3(0, 0, 360), duration, RotateMode.LocalAxisAdd).SetUpdate(true).SetEase(Ease.Linear);
-            star.transform.DOScale(RECEVIED_STAR_CLIP_LENGTH, duration).SetUpdate(true);
+            star.transform.DOScale(0.4f, duration).SetUpdate(true);
             yield return new WaitForSecondsRealtime(RECEVIED_STAR_CLIP_LENGTH - (starsBeingAdded * 0.05f));
         }
         NotificationController.Reset();

@@ -335,7 +335,7 @@ public class InputController: MonoBehaviour {
 
             joystickCanvasGroup.alpha = 0.4f; 
         } else if (joystickCanvasGroup.alpha > 0.01f && !DOTween.IsTweening(joystickCanvasGroup.gameObject)) {
-            joystickCanvasGroup.DOFade (0f, JOYSTICK_RADIUS);
+            joystickCanvasGroup.DOFade (0f, 0.25f);
         }
     }
 
